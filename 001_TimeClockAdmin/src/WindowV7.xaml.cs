@@ -1,0 +1,179 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Forms;
+using TimeClockAdmin.Model;
+using TimeClockAdmin.MVVM;
+using TimeClockAdmin.ViewModel;
+using Window = System.Windows.Window;
+using MessageBox = System.Windows.MessageBox;
+using TimeClockAdmin.Messengers;
+using TimeClockAdmin.Services;
+
+namespace TimeClockAdmin
+{
+    /// <summary>
+    /// Wi-Fi settings held by the device, kept as a plain object so an edited copy can be compared
+    /// with the loaded one.
+    /// </summary>
+    public class WiFiSetting
+    {
+        public bool Installed { get; set; }
+        public bool Enabled { get; set; }
+        public string? SSID { get; set; }
+        public string? Password { get; set; }
+
+        /// <summary>
+        /// Shallow copy of all four fields, so edits on the copy leave this instance unchanged.
+        /// </summary>
+        public WiFiSetting Clone()
+        {
+            return new WiFiSetting
+            {
+                Installed = this.Installed,
+                Enabled = this.Enabled,
+                SSID = this.SSID,
+                Password = this.Password,
+            };
+        }
+
+        /// <summary>
+        /// Two settings are equal only when all four fields match; a null argument gives false.
+        /// </summary>
+        public bool Equals(WiFiSetting otherSetting)
+        {
+            if (otherSetting is null)
+            {
+                return false;
+            }
+
+            return Installed == otherSetting.Installed &&
+                SSID == otherSetting.SSID &&
+                Password == otherSetting.Password &&
+                Enabled == otherSetting.Enabled;
+        }
+
+        /// <summary>
+        /// Copies Enabled, SSID and Password but leaves Installed as it is, so the installed flag
+        /// stays whatever this instance already had.
+        /// </summary>
+        public void Update(WiFiSetting otherSetting)
+        {
+            this.Enabled = otherSetting.Enabled;
+            this.SSID = otherSetting.SSID;
+            this.Password = otherSetting.Password;
+        }
+    }
+
+    /// <summary>
+    /// Base for the device view models: holds the shared services and reboot handling, and reloads
+    /// on each device-info message.
+    /// </summary>
+    public abstract class TimeClockAdminViewModelBase : ObservableRecipient
+    {
+        #region Private readonly member variables
+        internal readonly IDeviceDataService _DataService;
+        internal readonly NLog.ILogger _Logger;
+        internal readonly IDialogService _DialogService;
+        #endregion
+        #region private members
+
+        private bool _IsLoaded;
+        private bool _RebootRequired;
+        private RelayCommand? _RebootCommand;
+        internal abstract void LoadDeviceInfo(DeviceInfoModel i);
+
+
+        #endregion
+
+        public TimeClockAdminViewModelBase(IDeviceDataService dataService,
+            NLog.ILogger logger, IDialogService dialogService)
+        {
+            this._DataService = dataService;
+            this._Logger = logger;
+            this._DialogService = dialogService;
+
+            // Every derived view model gets LoadDeviceInfo called whenever a DeviceInfoUpdated
+            // message arrives on this recipient's messenger.
+            Messenger.Register<TimeClockAdminViewModelBase, DeviceInfoModel, string>(this,
+                MessengerTockens.DeviceInfoUpdated, (vm, i) => vm.LoadDeviceInfo(i));
+        }
+
+        public bool IsLoaded
+        {
+            get { return _IsLoaded; }
+            set
+            {
+                // Skips the change notification when the value is unchanged.
+                if (_IsLoaded == value)
+                    return;
+                _IsLoaded = value;
+                OnPropertyChanged(nameof(IsLoaded));
+            }
+        }
+
+        public bool RebootRequired
+        {
+            // Always true inside the designer, so reboot-related UI shows at design time.
+            get { return IsInDesignMode || _RebootRequired; }
+            set
+            {
+                if (_RebootRequired == value)
+                    return;
+                _RebootRequired = value;
+                OnPropertyChanged(nameof(RebootRequired));
+            }
+        }
+
+        public RelayCommand RebootCommand
+        {
+            get
+            {
+                // Created once on first access and then reused for later bindings.
+                return _RebootCommand ??=
+                    new RelayCommand(
+                        async () =>
+                        {
+                            try
+                            {
+                                await RebootAsync();
+                            }
+                            catch (Exception ex)
+                            {
+                                // Hides any busy indicator before showing the error, so the dialog
+                                // is not left under it.
+                                _DialogService.HideBusy();
+                                _DialogService.ShowError("Error", $"Error occurred while saving changes. {ex.Message}");
+                            }
+                        },
+                        () => IsLoaded);
+            }
+        }
+
+        internal async Task RebootAsync()
+        {
+            // Nothing is sent to the device unless the user confirms.
+            if (!_DialogService.ShowConfirmation("Rebooting device", "Are you sure you want to reboot the device?"))
+            {
+                return;
+            }
+
+            await _DataService.Reboot();
+            // Cleared only after the reboot call returns; if it throws, the flag stays set.
+            RebootRequired = false;
+
+            _DialogService.ShowInfo("Reboot", "Device is rebooting.  Please wait 20-30 seconds before trying to connect to the device again.");
+        }
+
+        public bool IsInDesignMode
+        {
+            // True when the running assembly's path contains "VisualStudio", which is how design
+            // mode is told apart here.
+            get { return System.Reflection.Assembly.GetExecutingAssembly().Location.Contains("VisualStudio"); }
+        }
+    }
+}
