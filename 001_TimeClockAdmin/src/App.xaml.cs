@@ -24,6 +24,13 @@ namespace TimeClockAdmin
             // Also covers threads started later, such as background workers.
             CultureInfo.DefaultThreadCurrentCulture = ci;
         }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            // Lets the view models save what they hold before the program ends.
+            CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send<string, string>(string.Empty, DTO.Tokens.CleanUp);
+            base.OnExit(e);
+        }
     }
 
 }

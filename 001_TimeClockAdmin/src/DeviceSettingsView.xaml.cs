@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TimeClockAdmin.Messengers;
 using TimeClockAdmin.ViewModel;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Security.Policy;

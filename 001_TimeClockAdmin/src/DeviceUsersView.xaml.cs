@@ -8,9 +8,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using CommunityToolkit.Mvvm.Messaging;
 using Telerik.Windows.Data;
-using TimeClockAdmin.Messengers;
 using TimeClockAdmin.Model;
-using TimeClockAdmin.MVVM;
 using TimeClockAdmin.ViewModel;
 
 namespace TimeClockAdmin

@@ -7,11 +7,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
 using TimeClockAdmin.Model;
-using TimeClockAdmin.MVVM;
 using TimeClockAdmin.ViewModel;
 using Window = System.Windows.Window;
 using MessageBox = System.Windows.MessageBox;
-using TimeClockAdmin.Messengers;
 using TimeClockAdmin.Services;
 
 namespace TimeClockAdmin
@@ -165,6 +163,7 @@ namespace TimeClockAdmin
             await _DataService.Reboot();
             // Cleared only after the reboot call returns; if it throws, the flag stays set.
             RebootRequired = false;
+            Messenger.Send<object, string>(this, MessengerTockens.DeviceRebooted);
 
             _DialogService.ShowInfo("Reboot", "Device is rebooting.  Please wait 20-30 seconds before trying to connect to the device again.");
         }

@@ -1,5 +1,3 @@
-using Galderex.Common.Configurations;
-using Galderex.Common.Configurations.Settings;
 using NLog;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Galderex.Common.Configurations.Settings;
-using Galderex.Common.Extensions.CollectionsExtensions;
 using NLog;
 
 namespace Galderex.Devices.ZK

@@ -1,6 +1,3 @@
-using Galderex.Common.Configurations;
-using Galderex.Common.Configurations.Settings;
-using Galderex.Common.Extensions.EnumerationExtensions;
 using NLog;
 
 namespace Galderex.Devices.ZK

@@ -1,6 +1,5 @@
 using System;
 using CommunityToolkit.Mvvm.ComponentModel;
-using CsvHelper;
 using TimeClockAdmin.Services;
 
 namespace TimeClockAdmin.Model;

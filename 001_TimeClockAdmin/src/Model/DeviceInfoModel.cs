@@ -23,6 +23,7 @@ namespace TimeClockAdmin.Model
         public int FingerprintThreshold1toN { get; set; }
         public int PalmThreshold1to1 { get; set; }
         public int PalmThreshold1toN { get; set; }
+        public FingerprintSensorSensitivity FingerprintSensitivity { get; set; }
         public string AdapterType { get; set; }
         public string BaudRate { get; set; }
         public bool BellEnabled { get; set; }
@@ -33,6 +34,10 @@ namespace TimeClockAdmin.Model
         /// </summary>
         public int? TotalUsers { get; set; }
         public int? MaximimUsers { get; set; }
+        public int? TotalFingerprints { get; set; }
+        public int? MaximumFingerprints { get; set; }
+        public int? TotalFaces { get; set; }
+        public int? MaximumFaces { get; set; }
         public long MaxIdLength { get; set; }
         public bool AlphanumericIdEnabled { get; set; }
         public int? TotalLogs { get; set; }

@@ -8,6 +8,10 @@ using System.ComponentModel;
 
 namespace TimeClockAdmin.Services
 {
+    /// <summary>
+    /// Base for device data services. It owns a single background worker at a time.
+    /// Holds at most one BackgroundWorker reference; derived classes set dataPath.
+    /// </summary>
     public abstract class DataServiceBase : IDisposable
     {
         protected string dataPath;
@@ -28,6 +32,7 @@ namespace TimeClockAdmin.Services
         }
         /// <summary>
         /// Clearing the field makes a second Dispose do nothing.
+        /// Cancels first so a running job is asked to stop before its worker is disposed.
         /// </summary>
         public void Dispose()
         {
@@ -40,10 +45,12 @@ namespace TimeClockAdmin.Services
         }
         /// <summary>
         /// Replaces the worker field each call, so Cancel and Dispose reach only the latest worker.
+        /// Earlier ones keep running untracked.
         /// </summary>
         public void RunInSepparateThread(DoWorkEventHandler doWork, RunWorkerCompletedEventHandler workComplete, object argument = null)
         {
             worker = new BackgroundWorker();
+            // Without this, CancelAsync in Cancel would throw.
             worker.WorkerSupportsCancellation = true;
             worker.DoWork += doWork;
             worker.RunWorkerCompleted += workComplete;

@@ -143,6 +143,39 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             {
                 info.MaximimUsers = null;
             }
+
+            try
+            {
+                info.MaximumFingerprints = _Device.TemplateLimits.FingerprintCount;
+            }
+            catch
+            {
+                info.MaximumFingerprints = null;
+            }
+            try
+            {
+                info.TotalFingerprints = int.Parse(_Device.GetSysOption("FPCount"));
+            }
+            catch
+            {
+                info.TotalFingerprints = null;
+            }
+            try
+            {
+                info.MaximumFaces = _Device.TemplateLimits.FaceCount;
+            }
+            catch
+            {
+                info.MaximumFaces = null;
+            }
+            try
+            {
+                info.TotalFaces = int.Parse(_Device.GetSysOption("FaceCount"));
+            }
+            catch
+            {
+                info.TotalFaces = null;
+            }
             
             try
             {
@@ -307,6 +340,14 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             try
             {
                 info.FingerprintThreshold1to1 = _Device.GetFingerprintThreshold1to1();
+            }
+            catch
+            {
+                // empty
+            }
+            try
+            {
+                info.FingerprintSensitivity = Mapper.FromZkEnum((ZKFingerprintSensorSensitivity)int.Parse(_Device.GetSysOption("FPSensitivity")));
             }
             catch
             {
@@ -588,7 +629,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
         {
             Enabled = ExecuteInTry(() => _Device.GetWebServerEnabled(), false),
             SslEnabled = ExecuteInTry(() => _Device.GetSslEnabled(), false),
-            ServerMode = ExecuteInTry(() => _Device.GetWebServerMode(), WebServerMode.None),
+            ServerMode = ExecuteInTry(() => _Device.GetWebServerMode(), WebServerMode.Unknow),
             ServerIp = ExecuteInTry(() => _Device.GetServerIp(), null),
             ServerUrl = ExecuteInTry(() => _Device.GetServerUrl(), null),
             ServerPort = ExecuteInTry(() => _Device.GetServerPort(), 0),
@@ -810,6 +851,22 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             {
                 _Device.Connect(Connection);
                 _Device.SetFingerprintThreshold1toN(threshold);
+            }
+            finally
+            {
+                _Device.Disconnect();
+            }
+        });
+    }
+
+    public async Task SetFingerprintSensorSensitivity(FingerprintSensorSensitivity sensitivity)
+    {
+        await Task.Factory.StartNew(() =>
+        {
+            try
+            {
+                _Device.Connect(Connection);
+                _Device.SetSysOption("FPSensitivity", ((int)Mapper.ToZkEnum(sensitivity)).ToString());
             }
             finally
             {
@@ -1083,9 +1140,9 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
                 {
                     _Device.SetDns1(settings.Dns1);
                 }
-                // DNS2 is written only on second-generation devices. On other devices it is
+                // DNS2 is written only on ZKTechnologyNew devices. On other devices it is
                 // skipped silently, not reported.
-                if (!string.IsNullOrWhiteSpace(settings.Dns2) && _Device.DeviceGeneration == ZKDeviceGeneration.Second)
+                if (!string.IsNullOrWhiteSpace(settings.Dns2) && _Device.DeviceGeneration == ZKDeviceGeneration.ZKTechnologyNew)
                 {
                     _Device.SetDns2(settings.Dns2);
                 }
@@ -1130,7 +1187,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
                 {
                     _Device.SetDns1(settings.Dns1);
                 }
-                if (!string.IsNullOrWhiteSpace(settings.Dns2) && _Device.DeviceGeneration == ZKDeviceGeneration.Second)
+                if (!string.IsNullOrWhiteSpace(settings.Dns2) && _Device.DeviceGeneration == ZKDeviceGeneration.ZKTechnologyNew)
                 {
                     _Device.SetDns2(settings.Dns2);
                 }

@@ -6,6 +6,7 @@
  * properties are settable, so one instance carries the current connection and user list from call
  * to call.
  */
+using System;
 using Galderex.Devices.ZK;
 using Galderex.Devices.ZK.CardFormat;
 using System.Threading.Tasks;
@@ -66,7 +67,7 @@ public interface IDeviceDataService
     /// Reads three work-code settings in one call, but each is written through its own setter, such
     /// as SetWorkCodeRequired, SetWorkCodeInputTimeout or SetWorkCodeMustBeDefined.
     /// </summary>
-    Task<(bool enabled, int length, bool autoUpload)> GetWorkCodeSettings();
+    Task<(bool workCodeRequired, int workCodeInputTimeout, bool workCodeMustBeDefined)> GetWorkCodeSettings();
     Task SetWorkCodeRequired(bool enabled);
     Task<IList<WorkCodeModel>> GetWorkCodes();
     Task DeleteWorkCodesAsync(WorkCodeModelList workCodes);

@@ -4,6 +4,7 @@
  * chosen path.
  */
 using System.Windows;
+using TimeClockAdmin.Model;
 
 namespace TimeClockAdmin.Services;
 

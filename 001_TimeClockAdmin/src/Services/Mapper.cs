@@ -12,6 +12,10 @@ using Galderex.Devices.ZK;
 
 namespace TimeClockAdmin.Services
 {
+    /// <summary>
+    /// Converts terminal library records into UI models, and maps enums both ways between this app
+    /// and the ZK library.
+    /// </summary>
     static class Mapper
     {
         /// <summary>
@@ -32,6 +36,8 @@ namespace TimeClockAdmin.Services
         }
         /// <summary>
         /// Every mapped user model has MakeBackup called once, before it is returned.
+        /// MakeBackup runs straight after construction, so the backup holds the values as read from
+        /// the terminal.
         /// </summary>
         public static DeviceUserModel ToDeviceUserModel(ZKUser user)
         {
@@ -55,6 +61,9 @@ namespace TimeClockAdmin.Services
                 ).OrderBy(wc => wc.Code).ToList()
             );
         }
+        /// <summary>
+        /// The backup is taken straight after construction, matching the user mapping.
+        /// </summary>
         public static WorkCodeModel ToDeviceWorkCode(ZKWorkCode workCode)
         {
             var model = new WorkCodeModel(workCode);
@@ -65,6 +74,8 @@ namespace TimeClockAdmin.Services
         /// <summary>
         /// Maps member to member by name. Any value not named in a case reaches default and throws,
         /// e.g. an integer cast to BellType that matches no member.
+        /// Each enum map throws for any value not listed, so a new enum member needs a case in both
+        /// directions.
         /// </summary>
         internal static ZKBellType ToZkEnum(BellType type)
         {

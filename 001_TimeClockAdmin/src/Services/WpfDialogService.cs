@@ -3,6 +3,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using TimeClockAdmin.DTO;
+using TimeClockAdmin.Model;
 
 namespace TimeClockAdmin.Services
 {
@@ -120,6 +121,21 @@ namespace TimeClockAdmin.Services
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = filter;
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            {
+                return openFileDialog.FileName;
+            }
+            else
+            {
+                return "";
+            }
+        }
+
+        public string ShowOpenFileDialog(string filter, string path)
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.Filter = filter;
+            openFileDialog.InitialDirectory = path;
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
                 return openFileDialog.FileName;

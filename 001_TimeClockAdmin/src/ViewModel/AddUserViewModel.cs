@@ -45,12 +45,12 @@ namespace TimeClockAdmin.ViewModel
       }
       set
       {
-        // A null value throws here before the early return; the comparison is made on the text
-        // form of the ID.
-        if (NewUser.ID == value.Value.ToString()) return;
+        // The comparison is made on the text form of the ID; a null value (no numeric ID chosen)
+        // clears the ID.
+        if (NewUser.ID == value?.ToString()) return;
         // The search direction follows whether the ID went up or down from the previous numeric
         // ID, with 0 used when that one is not numeric.
-        NewUser.ID = GetNextAvailableId(NewUser.ID.AsLong(0), value.Value).ToString();
+        NewUser.ID = value.HasValue ? GetNextAvailableId(NewUser.ID.AsLong(0), value.Value).ToString() : null;
         OnPropertyChanged(nameof(UserIdNumeric));
       }
     }

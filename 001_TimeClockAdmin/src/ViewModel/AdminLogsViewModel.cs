@@ -15,6 +15,9 @@ using TimeClockAdmin.Services;
 
 namespace TimeClockAdmin.ViewModel
 {
+    /// <summary>
+    /// Shows administrator logs downloaded from the connected clock.
+    /// </summary>
     public class AdminLogsViewModel : TimeClockAdminViewModelBase
     {
         /// <summary>
@@ -80,6 +83,8 @@ namespace TimeClockAdmin.ViewModel
                             try
                             {
                                 var adminLogs = await _DataService.DownloadSuperLogsAsync();
+                                // The collection is replaced instead of filled item by item, so the grid rebinds
+                                // once.
                                 AdminLogs = new ObservableCollection<ZKAdminLog>(adminLogs);
                                 _DialogService.HideBusy();
                             }

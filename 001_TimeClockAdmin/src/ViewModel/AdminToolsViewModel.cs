@@ -18,6 +18,10 @@ using TimeClockAdmin.Services;
 
 namespace TimeClockAdmin.ViewModel
 {
+    /// <summary>
+    /// View model for the device admin screen: reads and writes device options, transfers files and
+    /// firmware, sets the card reader type and switches the biometric readers on or off.
+    /// </summary>
     public class AdminToolsViewModel : TimeClockAdminViewModelBase
     {
         private readonly INavigationService _NavigationService;
@@ -162,7 +166,7 @@ namespace TimeClockAdmin.ViewModel
 
                             // A backslash is appended, so the service receives a folder path
                             // ending in a separator; for example, C:\Logs becomes C:\Logs\.
-                            _DataService.DownloadFile(FileName, selectedFolder + @"\");
+                            _DataService.DownloadFile(FileName, selectedFolder + Path.DirectorySeparatorChar);
 
                             _DialogService.HideBusy();
                         }

@@ -18,6 +18,10 @@ using TimeClockAdmin.Services;
 
 namespace TimeClockAdmin.ViewModel
 {
+    /// <summary>
+    /// View model for the bell screen: turns the bell on or off, saves its delay, and downloads,
+    /// adds and deletes bell schedules.
+    /// </summary>
     public class BellScheduleViewModel : TimeClockAdminViewModelBase
     {
         #region Private Variables

@@ -11,15 +11,18 @@ using Microsoft.Win32;
 using Galderex.Devices.ZK;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using TimeClockAdmin.Model;
+using TimeClockAdmin.Services;
 
 
 namespace TimeClockAdmin.ViewModel
 {
     /// <summary>
-    /// Stateless helper: every member is static and each call shows its own file dialog.
+    /// Stateless helper: every member is static and each call asks for its own file (the user
+    /// CSV through the dialog service the view model hands in).
     /// </summary>
     public static class CSVWorker
     {
@@ -36,15 +39,17 @@ namespace TimeClockAdmin.ViewModel
         /// Returns an empty list when the dialog is cancelled; any bad record throws, and users
         /// already read from the file are discarded.
         /// </summary>
-        public static DeviceUserModelList Import()
+        public static DeviceUserModelList Import(IDialogService dialogService)
         {
             DeviceUserModelList deviceUsers = new DeviceUserModelList();
 
-            OpenFileDialog openFileDialog = new OpenFileDialog { DefaultExt = "csv", Filter = $"CSV Files (*.csv)|*.csv|All files (*.*)|*.*", FilterIndex = 1 };
+            string fileName = dialogService.ShowOpenFileDialog($"CSV Files (*.csv)|*.csv|All files (*.*)|*.*");
 
-            if (openFileDialog.ShowDialog().GetValueOrDefault())
+            if (!string.IsNullOrEmpty(fileName))
             {
-                using (CsvReader reader = new CsvReader(openFileDialog.OpenFile(), Encoding.ASCII))
+                // ASCII matches the encoding Export writes with, so a file exported here reads
+                // back unchanged.
+                using (CsvReader reader = new CsvReader(File.OpenRead(fileName), Encoding.ASCII))
                 {
                     // Consumes the first line as the header, so the loop below only sees data
                     // rows.
@@ -89,7 +94,7 @@ namespace TimeClockAdmin.ViewModel
                         string[] fingerprints = reader.Fields[7].Split(SPLITER);
                         for (int i = 0; i < fingerprints.Length; i++)
                         {
-                            dum.DeviceUser.Fingerprints.Add(new ZKFingerprint() { Index = i, Valid = true, Template = fingerprints[i], Version = ZKFingerprintVersion.Version10 });
+                            dum.DeviceUser.Fingerprints.Add(new ZKFingerprint() { Index = i, Valid = true, Template = fingerprints[i], Version = ZKFingerprintVer.VER10 });
                         }
 
                         dum.ID = id;
@@ -130,6 +135,8 @@ namespace TimeClockAdmin.ViewModel
                 throw new ImportExportException("Invalid header.");
             }
             int fieldsCount = reader.FieldCount.Value - 1;
+            // Rebuilding the text from eight fields means a file with fewer than eight columns
+            // fails when the fields are indexed.
             string header = $"{reader.Fields[0]},{reader.Fields[1]},{reader.Fields[2]},{reader.Fields[3]},{reader.Fields[4]},{reader.Fields[5]},{reader.Fields[6]},{reader.Fields[7]}";
             if (header.Equals(HEADER_USERS) == false)
             {
@@ -142,16 +149,16 @@ namespace TimeClockAdmin.ViewModel
         /// Throws before any dialog appears when the list is null or empty; cancelling the dialog
         /// writes nothing.
         /// </summary>
-        public static void Export(DeviceUserModelList users)
+        public static void Export(DeviceUserModelList users, IDialogService dialogService)
         {
             if (users == null || users.Count == 0)
             {
                 throw new ImportExportException("There are no users to export");
             }
 
-            SaveFileDialog saveFileDialog = new SaveFileDialog { DefaultExt = "csv", Filter = $"CSV Files (*.csv)|*.csv|All files (*.*)|*.*", FilterIndex = 1 };
+            string fileName = dialogService.ShowSaveFileDialog(FileType.csv);
 
-            if (saveFileDialog.ShowDialog().GetValueOrDefault())
+            if (!string.IsNullOrEmpty(fileName))
             {
                 CsvFile file = new CsvFile();
                 file.Headers.AddRange(HEADER_USERS.Split(','));
@@ -177,11 +184,15 @@ namespace TimeClockAdmin.ViewModel
                     }
                     // Templates are joined with SPLITER between them and none after the last, e.g.
                     // two templates "A" and "B" give "A%MX%MX%B".
+                    // Each template is written at its finger's position (an empty one for a finger
+                    // with none), since Import takes the position as the Index; validity and
+                    // version are not written, and Import sets them again.
                     string fingers = "";
-                    for (int i = 0; i < user.DeviceUser.Fingerprints.Count; i++)
+                    int slots = user.DeviceUser.Fingerprints.Select(f => f.Index + 1).DefaultIfEmpty(0).Max();
+                    for (int i = 0; i < slots; i++)
                     {
-                        fingers += user.DeviceUser.Fingerprints[i].Template;
-                        if (i < user.DeviceUser.Fingerprints.Count - 1)
+                        fingers += user.DeviceUser.Fingerprints.FirstOrDefault(f => f.Index == i)?.Template;
+                        if (i < slots - 1)
                         {
                             fingers += SPLITER;
                         }
@@ -192,7 +203,7 @@ namespace TimeClockAdmin.ViewModel
 
                 using (CsvWriter writer = new CsvWriter())
                 {
-                    writer.WriteCsv(file, saveFileDialog.OpenFile(), Encoding.ASCII);
+                    writer.WriteCsv(file, File.Create(fileName), Encoding.ASCII);
                 }
             }
         }

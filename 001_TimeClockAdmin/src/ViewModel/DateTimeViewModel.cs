@@ -113,6 +113,7 @@ namespace TimeClockAdmin.ViewModel
 
                 _DateTimeInfo.DateFormat = value;
                 OnPropertyChanged(nameof(DateFormat));
+                SetDeviceDateFormatCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -391,8 +392,7 @@ namespace TimeClockAdmin.ViewModel
                         {
                             _DialogService.HideBusy();
                             // Re-evaluated in finally so the button state is right on both success
-                            // and failure. DateFormat changes do not notify this command, so it is
-                            // enabled only by this call or by a general requery.
+                            // and failure. The DateFormat setter re-queries it on each change.
                             SetDeviceDateFormatCommand.NotifyCanExecuteChanged();
                         }
                     },

@@ -48,7 +48,7 @@ namespace TimeClockAdmin.ViewModel
             // built.
             if (Assembly.GetExecutingAssembly().Location.Contains(@"VisualStudio"))
             {
-                SelectedConnectionType = ConnectionType.Network;
+                SelectedConnectionType = ConnectionType.NETWORK;
             }
             else
             {
@@ -83,7 +83,7 @@ namespace TimeClockAdmin.ViewModel
         #region IsNetworkConnectionGridVisible
         public bool IsNetworkConnectionGridVisible
         {
-            get { return SelectedConnectionType == ConnectionType.Network; }
+            get { return SelectedConnectionType == ConnectionType.NETWORK; }
         }
         #endregion
 
@@ -169,7 +169,7 @@ namespace TimeClockAdmin.ViewModel
         #region IsSerialConnectionGridVisible
         public bool IsSerialConnectionGridVisible
         {
-            get { return SelectedConnectionType == ConnectionType.Serial; }
+            get { return SelectedConnectionType == ConnectionType.SERIAL232; }
         }
         #endregion
 
@@ -338,13 +338,13 @@ namespace TimeClockAdmin.ViewModel
         void SetDeviceConnection()
         {
             if (!_IsLoaded) { return; }
-            if (SelectedConnectionType == ConnectionType.Network)
+            if (SelectedConnectionType == ConnectionType.NETWORK)
             {
                 // A new connection object replaces the old one on every property change, and
                 // typing into Host rebuilds it on each keystroke.
                 _DataService.Connection = new NetworkConnection(Host, NetworkPort, DevicePassword, DeviceNumber, ConnectionTimeout);
             }
-            else if (SelectedConnectionType == ConnectionType.Serial)
+            else if (SelectedConnectionType == ConnectionType.SERIAL232)
             {
                 // A serial connection is built only for names containing "COM", such as "COM3"
                 // giving port 3. With no ports listed, the previous connection is kept but

@@ -388,14 +388,14 @@ namespace TimeClockAdmin.ViewModel
             {
                 // The command is created on first access and then reused; the second lambda lets
                 // it execute only once the device info has been loaded.
-                return _EnableCommand ??= new RelayCommand(() =>
+                return _EnableCommand ??= new RelayCommand(async () =>
                 {
                     try
                     {
-                        // The action runs synchronously, so the busy indicator stays up until
-                        // EnableDevice returns or throws.
+                        // EnableDevice is awaited, so the busy indicator stays up until it
+                        // returns or throws.
                         _DialogService.ShowBusy("Enabling ...");
-                        _DataService.EnableDevice();
+                        await _DataService.EnableDevice();
                         _DialogService.HideBusy();
                     }
                     catch (Exception ex)
@@ -424,7 +424,7 @@ namespace TimeClockAdmin.ViewModel
             BaudRate = info.BaudRate;
             // For each pair the maximum is assigned before the total; both assignments notify the
             // combined string, so its text reflects both values once the pair is done.
-            MaximumUsers = info.MaximumUsers;
+            MaximumUsers = info.MaximimUsers;
             TotalUsers = info.TotalUsers;
             MaximumFingerprits = info.MaximumFingerprints;
             TotalFingerprints = info.TotalFingerprints;

@@ -329,10 +329,10 @@ namespace TimeClockAdmin.ViewModel
         }
 
         /// <summary>
-        /// The Wi-Fi secondary DNS is shown only for Version1 terminals that have Wi-Fi installed.
+        /// The Wi-Fi secondary DNS is shown only for ZKTechnologyNew terminals that have Wi-Fi installed.
         /// The same flag decides whether ValidateNetworkWiFiSettings checks Dns2.
         /// </summary>
-        public bool ShowDns2WiFi => DeviceGeneration == ZKDeviceGeneration.Version1 && WiFiInstalled;
+        public bool ShowDns2WiFi => DeviceGeneration == ZKDeviceGeneration.ZKTechnologyNew && WiFiInstalled;
         
         /// <summary>
         /// The MAC address is read-only here and is never part of an edit.
@@ -825,9 +825,9 @@ namespace TimeClockAdmin.ViewModel
                 return false;
             }
 
-            // The secondary DNS is required only on Version1 terminals. On other generations it is
+            // The secondary DNS is required only on ZKTechnologyNew terminals. On other generations it is
             // not checked.
-            if (DeviceGeneration == ZKDeviceGeneration.Version1 && !IsIpValid(Dns2))
+            if (DeviceGeneration == ZKDeviceGeneration.ZKTechnologyNew && !IsIpValid(Dns2))
             {
                 _DialogService.ShowError(caption, "Secondary DNS has invalid format.");
                 return false;

@@ -75,7 +75,7 @@ public class DeviceSettingsViewModel(
     /// These are the languages offered for the terminal display. The device's language is assigned
     /// to SelectedDeviceLanguage without being checked against this list.
     /// </summary>
-    private List<ZKLanguage> _DeviceLanguages = [ZKLanguage.English, ZKLanguage.French, ZKLanguage.Chinese];
+    private List<ZKLanguage> _DeviceLanguages = [ZKLanguage.English, ZKLanguage.French];
     private ZKLanguage _SelectedDeviceLanguageOriginal;
     private ZKLanguage _SelectedDeviceLanguage;
     /// <summary>
@@ -84,8 +84,8 @@ public class DeviceSettingsViewModel(
     /// selection (null).
     /// </summary>
     private List<FKeyFunctionModel> _FKeyOptions = [
-        new FKeyFunctionModel("Disabled", ZKFKeyFunction.NotDefined, false, false),
-        new FKeyFunctionModel("Punch State Option", ZKFKeyFunction.F, true, true)];
+        new FKeyFunctionModel("Disabled", ZKFKeyFunction.Disabled, false, false),
+        new FKeyFunctionModel("Punch State Option", ZKFKeyFunction.StatusKey, true, true)];
 
     /// <summary>
     /// Each of these holds the FKey object taken from the loaded device info. The F-key properties
@@ -107,11 +107,11 @@ public class DeviceSettingsViewModel(
     private List<PunchStateTypeModel> _PunchStates =
     [
         new PunchStateTypeModel("Off", ZKPunchStateMode.Off, false, false, false),
-        new PunchStateTypeModel("Manual Mode", ZKPunchStateMode.ManualMode, true, true, false),
-        new PunchStateTypeModel("Auto Mode", ZKPunchStateMode.AutoMode, false, true, false),
-        new PunchStateTypeModel("Manual and Auto Mode", ZKPunchStateMode.Manual_And_AutoMode, true, true, false),
-        new PunchStateTypeModel("Manual Fixed Mode", ZKPunchStateMode.ManualFixedMode, false, true, false),
-        new PunchStateTypeModel("Fixed Mode", ZKPunchStateMode.FixedMode, false, true, true)
+        new PunchStateTypeModel("Manual Mode", ZKPunchStateMode.Manual, true, true, false),
+        new PunchStateTypeModel("Auto Mode", ZKPunchStateMode.Auto, false, true, false),
+        new PunchStateTypeModel("Manual and Auto Mode", ZKPunchStateMode.ManualAuto, true, true, false),
+        new PunchStateTypeModel("Manual Fixed Mode", ZKPunchStateMode.ManualFixed, false, true, false),
+        new PunchStateTypeModel("Fixed Mode", ZKPunchStateMode.Fixed, false, true, true)
     ];
     /// <summary>
     /// The punch state's original is kept as the raw mode value rather than a list entry, so
@@ -477,7 +477,7 @@ public class DeviceSettingsViewModel(
             // When the key becomes a punch-state key, it receives a default name and state code 0.
             // These go through the properties, so their change notifications fire. Switching back
             // to Disabled leaves the name and code as they were.
-            if (_F1Key.KeyFunction == ZKFKeyFunction.F) // Check-In
+            if (_F1Key.KeyFunction == ZKFKeyFunction.StatusKey) // Check-In
             {
                 F1KeyStateName = "Check-In";
                 F1KeyStateCode = 0;
@@ -491,10 +491,10 @@ public class DeviceSettingsViewModel(
     }
 
     /// <summary>
-    /// True only when a key is loaded and its function is F. The three other F1 properties and
+    /// True only when a key is loaded and its function is StatusKey. The three other F1 properties and
     /// SetFKeysCommand use the same test.
     /// </summary>
-    public bool F1KeyStatusKeySelected => _F1Key != null && _F1Key.KeyFunction == ZKFKeyFunction.F;
+    public bool F1KeyStatusKeySelected => _F1Key != null && _F1Key.KeyFunction == ZKFKeyFunction.StatusKey;
 
     /// <summary>
     /// Reads and writes the state name directly on the FKey object. It returns null until a key is
@@ -544,7 +544,7 @@ public class DeviceSettingsViewModel(
             if (_F2Key == null || value == null) return;
             if (_F2Key.KeyFunction == value.KeyFunction) return;
             _F2Key.KeyFunction = value.KeyFunction;
-            if (_F2Key.KeyFunction == ZKFKeyFunction.F)
+            if (_F2Key.KeyFunction == ZKFKeyFunction.StatusKey)
             {
                 // Unlike the other five keys, F2 defaults to the name "Check-Out" with state code
                 // 1. The other keys default to "Check-In" with 0, so a fresh F2 does not clash
@@ -558,7 +558,7 @@ public class DeviceSettingsViewModel(
         }
     }
 
-    public bool F2KeyStatusKeySelected => _F2Key != null && _F2Key.KeyFunction == ZKFKeyFunction.F;
+    public bool F2KeyStatusKeySelected => _F2Key != null && _F2Key.KeyFunction == ZKFKeyFunction.StatusKey;
 
     public string F2KeyStateName
     {
@@ -600,7 +600,7 @@ public class DeviceSettingsViewModel(
             if (_F3Key == null || value == null) return;
             if (_F3Key.KeyFunction == value.KeyFunction) return;
             _F3Key.KeyFunction = value.KeyFunction;
-            if (_F3Key.KeyFunction == ZKFKeyFunction.F) // Check-In
+            if (_F3Key.KeyFunction == ZKFKeyFunction.StatusKey) // Check-In
             {
                 F3KeyStateName = "Check-In";
                 F3KeyStateCode = 0;
@@ -611,7 +611,7 @@ public class DeviceSettingsViewModel(
         }
     }
 
-    public bool F3KeyStatusKeySelected => _F3Key != null && _F3Key.KeyFunction == ZKFKeyFunction.F;
+    public bool F3KeyStatusKeySelected => _F3Key != null && _F3Key.KeyFunction == ZKFKeyFunction.StatusKey;
 
     public string F3KeyStateName
     {
@@ -654,7 +654,7 @@ public class DeviceSettingsViewModel(
             if (_F4Key == null || value == null) return;
             if (_F4Key.KeyFunction == value.KeyFunction) return;
             _F4Key.KeyFunction = value.KeyFunction;
-            if (_F4Key.KeyFunction == ZKFKeyFunction.F) // Check-In
+            if (_F4Key.KeyFunction == ZKFKeyFunction.StatusKey) // Check-In
             {
                 F4KeyStateName = "Check-In";
                 F4KeyStateCode = 0;
@@ -665,7 +665,7 @@ public class DeviceSettingsViewModel(
         }
     }
 
-    public bool F4KeyStatusKeySelected => _F4Key != null && _F4Key.KeyFunction == ZKFKeyFunction.F;
+    public bool F4KeyStatusKeySelected => _F4Key != null && _F4Key.KeyFunction == ZKFKeyFunction.StatusKey;
 
     public string F4KeyStateName
     {
@@ -706,7 +706,7 @@ public class DeviceSettingsViewModel(
             if (_F5Key == null || value == null) return;
             if (_F5Key.KeyFunction == value.KeyFunction) return;
             _F5Key.KeyFunction = value.KeyFunction;
-            if (_F5Key.KeyFunction == ZKFKeyFunction.F) // Check-In
+            if (_F5Key.KeyFunction == ZKFKeyFunction.StatusKey) // Check-In
             {
                 F5KeyStateName = "Check-In";
                 F5KeyStateCode = 0;
@@ -717,7 +717,7 @@ public class DeviceSettingsViewModel(
         }
     }
 
-    public bool F5KeyStatusKeySelected => _F5Key != null && _F5Key.KeyFunction == ZKFKeyFunction.F;
+    public bool F5KeyStatusKeySelected => _F5Key != null && _F5Key.KeyFunction == ZKFKeyFunction.StatusKey;
 
     public string F5KeyStateName
     {
@@ -758,7 +758,7 @@ public class DeviceSettingsViewModel(
             if (_F6Key == null || value == null) return;
             if (_F6Key.KeyFunction == value.KeyFunction) return;
             _F6Key.KeyFunction = value.KeyFunction;
-            if (_F6Key.KeyFunction == ZKFKeyFunction.F) // Check-In
+            if (_F6Key.KeyFunction == ZKFKeyFunction.StatusKey) // Check-In
             {
                 F6KeyStateName = "Check-In";
                 F6KeyStateCode = 0;
@@ -769,7 +769,7 @@ public class DeviceSettingsViewModel(
         }
     }
 
-    public bool F6KeyStatusKeySelected => _F6Key != null && _F6Key.KeyFunction == ZKFKeyFunction.F;
+    public bool F6KeyStatusKeySelected => _F6Key != null && _F6Key.KeyFunction == ZKFKeyFunction.StatusKey;
 
     public string F6KeyStateName
     {
@@ -1408,16 +1408,16 @@ public class DeviceSettingsViewModel(
                    {
                        try
                        {
-                           // Collects the state codes of the keys whose function is F only.
+                           // Collects the state codes of the keys whose function is StatusKey only.
                            // Disabled keys are left out, so their leftover codes cannot cause a
                            // clash.
                            var stateCodes = new List<int?>();
-                           if (F1KeyFunction.KeyFunction == ZKFKeyFunction.F) stateCodes.Add(F1KeyStateCode);
-                           if (F2KeyFunction.KeyFunction == ZKFKeyFunction.F) stateCodes.Add(F2KeyStateCode);
-                           if (F3KeyFunction.KeyFunction == ZKFKeyFunction.F) stateCodes.Add(F3KeyStateCode);
-                           if (F4KeyFunction.KeyFunction == ZKFKeyFunction.F) stateCodes.Add(F4KeyStateCode);
-                           if (F5KeyFunction.KeyFunction == ZKFKeyFunction.F) stateCodes.Add(F5KeyStateCode);
-                           if (F6KeyFunction.KeyFunction == ZKFKeyFunction.F) stateCodes.Add(F6KeyStateCode);
+                           if (F1KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F1KeyStateCode);
+                           if (F2KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F2KeyStateCode);
+                           if (F3KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F3KeyStateCode);
+                           if (F4KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F4KeyStateCode);
+                           if (F5KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F5KeyStateCode);
+                           if (F6KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F6KeyStateCode);
                            // Distinct removes repeats. For example, F1 with code 0, F2 with 1 and
                            // F3 with 0 give the list [0, 1, 0]. Distinct returns [0, 1], and 2 ≠
                            // 3, so the error is shown and nothing is sent.

@@ -29,6 +29,7 @@ namespace TimeClockAdmin.ViewModel
         private bool _IsFingerprintSupported;
         private bool _IsFaceSupported;
         private bool _IsPalmSupported;
+        private readonly System.Threading.SynchronizationContext _UiContext = System.Threading.SynchronizationContext.Current;
 
         #region Commands
 
@@ -132,6 +133,7 @@ namespace TimeClockAdmin.ViewModel
                 OnPropertyChanged(nameof(SearchText));
                 // Raised so the bound list re-reads the getter, which applies the filter.
                 OnPropertyChanged(nameof(DeviceUsers));
+                ClearSearchCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -221,14 +223,14 @@ namespace TimeClockAdmin.ViewModel
 
         /// <summary>
         /// This can fire from a non-UI thread, so the command re-evaluation is marshalled onto the
-        /// dispatcher.
+        /// context of the thread that made this view model (in the program, the UI dispatcher).
         /// </summary>
         private void DeviceUsers_DeviceUserPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            Application.Current.Dispatcher.Invoke(() =>
+            _UiContext.Send(_ =>
             {
                 NotifyCanExecuteChanged();
-            });
+            }, null);
         }
 
         private void NotifyCanExecuteChanged()
@@ -396,7 +398,7 @@ namespace TimeClockAdmin.ViewModel
                             // In enroll-only mode, only users whose privilege matches an access
                             // level flagged EnrollOnly are kept; every other user is dropped from
                             // the list before it is shown.
-                            users = new DeviceUserModelList((await deviceUsersTask).Where(u => ViewModelLocator.AccessLevelList.Where(a => a.EnrollOnly).Where(b => b.Value == u.Privilege).FirstOrDefault() != null).ToList());
+                            users = new DeviceUserModelList((await deviceUsersTask).Where(u => DeviceUserPrivilege.AccessLevelList.Where(a => a.EnrollOnly).Where(b => b.Value == u.Privilege).FirstOrDefault() != null).ToList());
                         }
                         else
                         {
@@ -536,7 +538,7 @@ namespace TimeClockAdmin.ViewModel
                 {
                     try
                     {
-                        var loadedUsers = CSVWorker.Import();
+                        var loadedUsers = CSVWorker.Import(_DialogService);
                         ImportUsers(loadedUsers);
                     }
                     catch (Exception ex)
@@ -612,7 +614,7 @@ namespace TimeClockAdmin.ViewModel
                         return;
                     }
 
-                    CSVWorker.Export(new DeviceUserModelList(usersToSave));
+                    CSVWorker.Export(new DeviceUserModelList(usersToSave), _DialogService);
                 }, () =>
                 {
                     // This reads DeviceUsers without a null check, so it relies on the list

@@ -5,6 +5,9 @@ using System;
 
 namespace TimeClockAdmin.ViewModel
 {
+    /// <summary>
+    /// Marks CSV import and export failures whose message can be shown to the user as is.
+    /// </summary>
     public class ImportExportException : Exception
     {
         public ImportExportException() : base()

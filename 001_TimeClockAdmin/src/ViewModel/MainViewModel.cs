@@ -135,14 +135,14 @@ namespace TimeClockAdmin.ViewModel
                 {
                     vm.IsBusy = false;
                 }
-                else if (vm._BusyCounter > 0)
+                else if (vm._BusyCounter > 0 && busy.ShowBusy)
                 {
                     vm.BusyContent = busy.Content;
                     vm.ShowBusyCancelButton = busy.ShowCancel;
                     vm._BusyCancelAction = busy.CommandAction;
                     vm.IsBusy = true;
                 }
-                else
+                else if (vm._BusyCounter < 0)
                 {
                     throw new Exception("Busy Counter cannot be less than 0.");
                 }

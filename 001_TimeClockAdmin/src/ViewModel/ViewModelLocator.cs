@@ -18,6 +18,10 @@ using TimeClockAdmin.ViewModels;
 
 namespace TimeClockAdmin.ViewModel
 {
+    /// <summary>
+    /// Builds the DI container once, in the static constructor, and exposes each view model to XAML
+    /// bindings as a property.
+    /// </summary>
     public class ViewModelLocator : ObservableRecipient
     {
         /// <summary>
@@ -43,13 +47,16 @@ namespace TimeClockAdmin.ViewModel
             // services are registered.
             Ioc.Default.ConfigureServices(
                     new ServiceCollection()
+                    // Logger for all services and viewModels
                     .AddSingleton<ILogger>(logger)
                     .AddSingleton<IDeviceDataService, DeviceDataService>()
                     .AddSingleton<IDialogService, WpfDialogService>()
                     .AddSingleton<INavigationService, NavigationService>()
                     .AddSingleton<MainViewModel>()
+                    // Status viewModels
                     .AddSingleton<DeviceConnectionViewModel>()
                     .AddSingleton<DeviceInfoViewModel>()
+                    // Configuration viewModels
                     .AddSingleton<DeviceSettingsViewModel>()
                     .AddSingleton<DeviceNetworkViewModel>()
                     .AddSingleton<DateTimeViewModel>()
@@ -66,17 +73,10 @@ namespace TimeClockAdmin.ViewModel
                     .AddSingleton<OptionCompareViewModel>()
                     .BuildServiceProvider());
 
+            // Needs Application.Current, so this type must not be touched before the WPF
+            // application exists. Resources.Add throws on a duplicate key, and a static
+            // constructor that throws leaves the type unusable.
             SetResources();
-
-            // Fixed privilege codes with a gap between 4 and 14. Codes 3 and 14 get false as their
-            // third argument; all others get true.
-            AccessLevelList = new List<DeviceUserPrivilege>();
-            AccessLevelList.Add(new DeviceUserPrivilege(0, "User", true));
-            AccessLevelList.Add(new DeviceUserPrivilege(1, "Enroller / User Defined 1", true));
-            AccessLevelList.Add(new DeviceUserPrivilege(2, "User Defined 2", true));
-            AccessLevelList.Add(new DeviceUserPrivilege(3, "Admin", false));
-            AccessLevelList.Add(new DeviceUserPrivilege(4, "User Defined 4", true));
-            AccessLevelList.Add(new DeviceUserPrivilege(14, "Admin 14", false));
         }
 
         public MainViewModel Main => Ioc.Default.GetService<MainViewModel>();
@@ -122,9 +122,8 @@ namespace TimeClockAdmin.ViewModel
         }
 
         /// <summary>
-        /// Filled once by the static constructor; the private setter keeps other classes from
-        /// replacing the list.
+        /// The access levels that the views offer; DeviceUserPrivilege fills the list once.
         /// </summary>
-        public static List<DeviceUserPrivilege> AccessLevelList { get; private set; }
+        public static List<DeviceUserPrivilege> AccessLevelList => DeviceUserPrivilege.AccessLevelList;
     }
 }

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Media.Animation;
 using TimeClockAdmin.Model;
 using TimeClockAdmin.Services;
-using TimeClockAdminLib;
 
 namespace TimeClockAdmin.ViewModel
 {
@@ -66,14 +65,19 @@ namespace TimeClockAdmin.ViewModel
         }
 
         /// <summary>
-        /// Only a change to Selected matters here, because the delete command's CanExecute depends
-        /// only on whether any code is selected.
+        /// A change to Selected re-queries the delete command, and an edit that leaves a code
+        /// modified re-queries the update command. The backups taken on the service's thread during
+        /// an update leave codes unmodified, so they raise nothing here.
         /// </summary>
         private void WorkCode_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(WorkCodeModel.Selected))
             {
                 DeleteSelectedWorkCodesCommand.NotifyCanExecuteChanged();
+            }
+            if (e.PropertyName == nameof(WorkCodeModel.RowState) && ((WorkCodeModel)sender).Modified)
+            {
+                UpdateWorkCodesCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -128,6 +132,7 @@ namespace TimeClockAdmin.ViewModel
                 if (_InputScreenTimeout == value) return;
                 _InputScreenTimeout = value;
                 OnPropertyChanged(nameof(InputScreenTimeout));
+                SetInputScreenTimeoutCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -197,9 +202,9 @@ namespace TimeClockAdmin.ViewModel
                     var c = await _DataService.GetWorkCodeSettings();
                     int? t = c.Item2;
                     bool r;
-                    WorkCodeRequired = r = c.requireWorkCode;
+                    WorkCodeRequired = r = c.workCodeRequired;
                     InputScreenTimeout = t;
-                    WorkCodeMustBeDefined = r = c.mustBeDefined;
+                    WorkCodeMustBeDefined = r = c.workCodeMustBeDefined;
                     // This records the timeout as read from the device.
                     // SetInputScreenTimeoutCommand is enabled only while the edited value differs
                     // from this baseline.
@@ -232,7 +237,9 @@ namespace TimeClockAdmin.ViewModel
                     OnPropertyChanged(nameof(InputScreenTimeoutEnabled));
                     AddNewWorkCodeCommand.NotifyCanExecuteChanged();
                     SetWorkCodeRequired.NotifyCanExecuteChanged();
+                    SetInputScreenTimeoutCommand.NotifyCanExecuteChanged();
                     DeleteSelectedWorkCodesCommand.NotifyCanExecuteChanged();
+                    UpdateWorkCodesCommand.NotifyCanExecuteChanged();
 
                     _DialogService.HideBusy();
                 }
@@ -277,6 +284,7 @@ namespace TimeClockAdmin.ViewModel
                     // Moving the baseline to the value just written makes the command's CanExecute
                     // report no pending change.
                     _InputScreenTimeoutOriginal = _InputScreenTimeout;
+                    SetInputScreenTimeoutCommand.NotifyCanExecuteChanged();
                     _DialogService.HideBusy();
                 }
                 catch (Exception ex)
@@ -337,6 +345,7 @@ namespace TimeClockAdmin.ViewModel
                 }
 
                 DeleteSelectedWorkCodesCommand.NotifyCanExecuteChanged();
+                UpdateWorkCodesCommand.NotifyCanExecuteChanged();
 
             }, () => WorkCodes != null && WorkCodes.IsAnySelected);
         }
@@ -361,6 +370,8 @@ namespace TimeClockAdmin.ViewModel
                     _DialogService.HideBusy();
                     _DialogService.ShowError("Device Error", "Error updating work codes. " + ex.Message);
                 }
+
+                UpdateWorkCodesCommand.NotifyCanExecuteChanged();
 
             }, () => WorkCodes != null && WorkCodes.IsAnyUserModified);
         }

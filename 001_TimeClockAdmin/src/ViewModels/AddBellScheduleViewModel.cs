@@ -246,6 +246,9 @@ namespace TimeClockAdmin.ViewModels
                     // The other view model is told only after the device has accepted the bell. A
                     // failed add sends no message.
                     Messenger.Send(NewBellSchedule, DTO.Tokens.NewBellScheduleAdded);
+                    // The added bell is now in the list, so this form must not renumber it when
+                    // the next form is sent the list.
+                    Messenger.UnregisterAll(this);
                     _DialogService.HideBusy();
                 }
                 catch (Exception ex)

@@ -25,6 +25,10 @@ using TimeClockAdmin.Services;
 
 namespace TimeClockAdmin.ViewModels
 {
+    /// <summary>
+    /// Loads two sets of terminal options, from .cfg text or a settings .db, and merges them by
+    /// option name into one list for side-by-side comparison.
+    /// </summary>
     public class OptionCompareViewModel : TimeClockAdminViewModelBase
     {
         private readonly INavigationService _NavigationService;
@@ -136,7 +140,7 @@ namespace TimeClockAdmin.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Unable to download device database", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    _DialogService.ShowError("Error", "Unable to download device database");
                     _DialogService.HideBusy();
                     return;
                 }
@@ -180,7 +184,7 @@ namespace TimeClockAdmin.ViewModels
                     }
                     else
                     {
-                        MessageBox.Show("Invalid file type", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        _DialogService.ShowError("Error", "Invalid file type");
                         _DialogService.HideBusy();
                         return;
                     }
@@ -188,7 +192,7 @@ namespace TimeClockAdmin.ViewModels
 
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    _DialogService.ShowError("Error", ex.Message);
                     _DialogService.HideBusy();
                     return;
                 }
@@ -217,7 +221,7 @@ namespace TimeClockAdmin.ViewModels
                 }
                 else
                 {
-                    MessageBox.Show("Invalid file type", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    _DialogService.ShowError("Error", "Invalid file type");
                     _DialogService.HideBusy();
                     return;
                 }
@@ -316,7 +320,7 @@ namespace TimeClockAdmin.ViewModels
         /// make Add throw. A missing file throws before any connection is opened. A reading error
         /// shows a message box naming the file and is then rethrown.
         /// </summary>
-        private static Dictionary<string,DeviceOption> GetOptionsFromDb(string fileName)
+        private Dictionary<string,DeviceOption> GetOptionsFromDb(string fileName)
         {
             if (!File.Exists(fileName))
             {
@@ -350,7 +354,7 @@ namespace TimeClockAdmin.ViewModels
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Error occurred opening file " + fileName);
+                _DialogService.ShowError("Error", "Error occurred opening file " + fileName);
                 throw;
             }
         }

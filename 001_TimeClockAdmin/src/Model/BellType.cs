@@ -1,0 +1,9 @@
+namespace TimeClockAdmin.Model
+{
+    public enum BellType
+    {
+        Internal,
+        External,
+        InternalAndExternal
+    }
+}

@@ -1,0 +1,11 @@
+namespace TimeClockAdmin.Model
+{
+    public enum CardReaderType
+    {
+        Unknown,
+        None,
+        RFID,
+        HID,
+        MIFARE
+    }
+}

@@ -1,0 +1,8 @@
+namespace TimeClockAdmin.Model
+{
+    public enum FileType
+    {
+        log,
+        csv
+    }
+}

@@ -1,0 +1,9 @@
+namespace TimeClockAdmin.Model
+{
+    public enum FingerprintSensorSensitivity
+    {
+        Low,
+        Medium,
+        High
+    }
+}

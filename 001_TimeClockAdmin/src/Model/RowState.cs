@@ -1,0 +1,10 @@
+namespace TimeClockAdmin.Model
+{
+    public enum RowState
+    {
+        New,
+        NewExceedsLimit,
+        Modified,
+        Unchanged
+    }
+}

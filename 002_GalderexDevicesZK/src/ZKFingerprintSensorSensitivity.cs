@@ -1,0 +1,9 @@
+namespace Galderex.Devices.ZK
+{
+	public enum ZKFingerprintSensorSensitivity
+	{
+		Low,
+		Medium,
+		High
+	}
+}

@@ -1,0 +1,272 @@
+using System.Text.Json;
+using CommunityToolkit.Mvvm.Messaging;
+using Galderex.Devices.ZK;
+using TimeClockAdmin.DTO;
+using TimeClockAdmin.Model;
+using TimeClockAdmin.ViewModel;
+using Xunit;
+
+namespace TimeClockAdmin.Tests;
+
+/// <summary>
+/// The users tab: users put on the terminal through DeviceDataService, then worked on from
+/// DeviceUsersViewModel (and AddUserViewModel).
+/// </summary>
+public abstract class UsersTestBase : TerminalTestBase
+{
+	protected static ZKUser User(string id, string name, int privilege = 0, long? card = null, string password = null) =>
+		new ZKUser { ID = id, Name = name, Privilege = new ZKPrivilege(privilege), CardNumber = card, Password = password, TimeZones = new[] { 1, 0, 0 } };
+
+	protected void PutOnTerminal(params ZKUser[] users)
+	{
+		foreach (var user in users) { DataService.AddDeviceUserAsync(new DeviceUserModel(user)).GetAwaiter().GetResult(); }
+	}
+
+	protected List<ZKUser> OnTerminal() => DataService.GetDeviceUsersAsync().GetAwaiter().GetResult().Select(u => u.DeviceUser).ToList();
+
+	protected DeviceUsersViewModel Downloaded(bool enrollOnly = false)
+	{
+		var vm = new DeviceUsersViewModel(DataService, Logger, Dialogs, Navigation) { EnrollOnly = enrollOnly };
+		LoadFromTerminal();
+		vm.DownloadUsersCommand.Execute(null);
+		WaitUntil(() => Dialogs.BusyCount == 0);
+		return vm;
+	}
+
+	protected static string[] Ids(IEnumerable<DeviceUserModel> users) => users.Select(u => u.ID).ToArray();
+
+	/// <summary>
+	/// User 1 has fingerprints on fingers 7 and 2 (in that order), a face, a palm, a card and a
+	/// password; user 2 has none of them.
+	/// </summary>
+	protected void PutUsersWithCredentials()
+	{
+		var ann = User("1", "Ann", 2, 100, "12");
+		ann.Fingerprints.Add(new ZKFingerprint { Index = 6, Template = "FP6", Valid = true, Version = ZKFingerprintVer.VER10 });
+		ann.Fingerprints.Add(new ZKFingerprint { Index = 1, Template = "FP1", Valid = true, Version = ZKFingerprintVer.VER10 });
+		ann.Face = "FACE1";
+		ann.Palm = new[] { "P1", "P2", "P3", "P4", "P5", "P6" };
+		PutOnTerminal(ann, User("2", "Bob"));
+	}
+}
+
+public class DeviceUsersTests : UsersTestBase
+{
+	[Fact]
+	public void DownloadShowsProgressAndSortsByNumberUnlessIdsAreAlphanumeric()
+	{
+		PutOnTerminal(User("10", "Ten"), User("9", "Nine"), User("2", "Two"));
+		Terminal.UserReadTime = TimeSpan.FromMilliseconds(500);
+		var progress = new List<string>();
+		WeakReferenceMessenger.Default.Register<string, string>(this, Tokens.BusyText, (r, m) => progress.Add(m));
+
+		var vm = Downloaded();
+
+		Assert.True(vm.UsersDownloaded);
+		Assert.Equal(new[] { "2", "9", "10" }, Ids(vm.DeviceUsers));
+		Assert.Contains(progress, m => System.Text.RegularExpressions.Regex.IsMatch(m, @"^Downloading Users [0-2]/3 \.\.\.$"));
+
+		Terminal.UserReadTime = TimeSpan.Zero;
+		vm.AlphanumericIdEnaled = true;
+		vm.DownloadUsersCommand.Execute(null);
+		WaitUntil(() => Dialogs.BusyCount == 0);
+		Assert.Equal(new[] { "10", "2", "9" }, Ids(vm.DeviceUsers));
+	}
+
+	[Fact]
+	public void EnrollOnlyDownloadKeepsOnlyTheAccessLevelsMarkedForIt()
+	{
+		PutOnTerminal(User("1", "User", 0), User("2", "Admin", 3), User("3", "Admin 14", 14), User("4", "Defined 4", 4));
+
+		var vm = Downloaded(enrollOnly: true);
+
+		Assert.Equal(new[] { "1", "4" }, Ids(vm.DeviceUsers));
+		Assert.False(vm.IsCardSupported);
+	}
+
+	[Fact]
+	public void SearchFiltersByIdOrNameAndClearSearchFollowsTheText()
+	{
+		PutOnTerminal(User("1", "Ann"), User("2", "Bob"), User("12", "Carl"));
+		var vm = Downloaded();
+		int raised = 0;
+		vm.ClearSearchCommand.CanExecuteChanged += (s, e) => raised++;
+		Assert.False(vm.ClearSearchCommand.CanExecute(null));
+
+		vm.SearchText = "ann";
+		Assert.Equal(new[] { "1" }, Ids(vm.DeviceUsers));
+		Assert.True(raised > 0);
+		Assert.True(vm.ClearSearchCommand.CanExecute(null));
+		vm.SearchText = "1";
+		Assert.Equal(new[] { "1", "12" }, Ids(vm.DeviceUsers));
+
+		raised = 0;
+		vm.ClearSearchCommand.Execute(null);
+		Assert.Equal(3, vm.DeviceUsers.Count);
+		Assert.True(raised > 0);
+		Assert.False(vm.ClearSearchCommand.CanExecute(null));
+	}
+
+	[Fact]
+	public void AddUserOpensTheFormWithTheLowestFreeIdAndWritesTheUser()
+	{
+		PutOnTerminal(User("1", "Ann"), User("2", "Bob"));
+		var vm = Downloaded();
+		var form = new AddUserViewModel(DataService, Logger, Dialogs, Navigation);
+
+		vm.AddNewDeviceUserCommand.Execute(null);
+		Assert.Equal(new[] { "InitiateAddNewUserForm", "OpenAddNewUserForm" }, Navigation.Calls);
+		Assert.Equal<long?>(3, form.UserIdNumeric);
+		Assert.Equal(999999999L, form.MaxUserIdLength);
+		form.UserName = "Dee";
+		form.AccessLevel = 2;
+		form.Password = "12ab34";
+		form.CardNumber = "777";
+		form.AddCommand.Execute(null);
+		WaitUntil(() => vm.DeviceUsers.Count == 3 && Dialogs.BusyCount == 0);
+
+		Assert.Contains("CloseAddNewUserForm", Navigation.Calls);
+		Assert.False(vm.DeviceUsers[2].Modified);
+		var dee = OnTerminal().Single(u => u.ID == "3");
+		Assert.Equal(("Dee", 2, "1234", (long?)777), (dee.Name, dee.Privilege.AsInt, dee.Password, dee.CardNumber));
+	}
+
+	[Fact]
+	public void AddUserWorksWhenIdsAreAlphanumeric()
+	{
+		PutOnTerminal(User("1", "Ann"));
+		var vm = Downloaded();
+		vm.AlphanumericIdEnaled = true;
+		var form = new AddUserViewModel(DataService, Logger, Dialogs, Navigation);
+		form.NewUser.ID = "1";
+
+		vm.AddNewDeviceUserCommand.Execute(null);
+		Assert.Null(form.NewUser.ID);
+		form.UserIdNumeric = 8;
+		form.UserName = "Hal";
+		form.AddCommand.Execute(null);
+		WaitUntil(() => vm.DeviceUsers.Count == 2 && Dialogs.BusyCount == 0);
+
+		Assert.Empty(Dialogs.Shown);
+		Assert.Equal("Hal", OnTerminal().Single(u => u.ID == "8").Name);
+	}
+
+	[Fact]
+	public void EditedUsersAreUploadedOnUpdate()
+	{
+		PutOnTerminal(User("1", "Ann"), User("2", "Bob"));
+		var vm = Downloaded();
+		Assert.False(vm.UpdateDeviceUsersCommand.CanExecute(null));
+
+		vm.DeviceUsers[0].Name = "Anna";
+		vm.DeviceUsers[1].Password = "99";
+		Assert.True(vm.UpdateDeviceUsersCommand.CanExecute(null));
+		vm.UpdateDeviceUsersCommand.Execute(null);
+		WaitUntil(() => Dialogs.BusyCount == 0 && !vm.DeviceUsers.IsAnyUserModified);
+
+		var users = OnTerminal();
+		Assert.Equal("Anna", users.Single(u => u.ID == "1").Name);
+		Assert.Equal("99", users.Single(u => u.ID == "2").Password);
+	}
+
+	[Fact]
+	public void ACardNumberAnotherUserHoldsIsRefusedAndUndone()
+	{
+		PutOnTerminal(User("1", "Ann", card: 100), User("2", "Bob", card: 200));
+		var vm = Downloaded();
+
+		vm.DeviceUsers[1].CardNumber = 100;
+
+		Assert.Equal(new[] { "Error|Device Error|Another user has the same card number assigned." }, Dialogs.Shown);
+		Assert.Equal<long?>(200, vm.DeviceUsers[1].CardNumber);
+		Assert.False(vm.DeviceUsers.IsAnyUserModified);
+	}
+
+	[Fact]
+	public void SelectAllTogglesAndDeleteRemovesTheSelectedUsers()
+	{
+		PutOnTerminal(User("1", "Ann"), User("2", "Bob"), User("3", "Cy"));
+		var vm = Downloaded();
+
+		vm.SelectAllUsersCommand.Execute(null);
+		Assert.True(vm.DeviceUsers.IsAllSelected);
+		Assert.Equal("Unselect All", vm.SelectAllContextMenuText);
+		vm.SelectAllUsersCommand.Execute(null);
+		Assert.False(vm.DeviceUsers.IsAnySelected);
+
+		Assert.False(vm.DeleteDeviceUsersCommand.CanExecute(null));
+		vm.DeviceUsers[1].Selected = true;
+		Assert.True(vm.DeleteDeviceUsersCommand.CanExecute(null));
+		vm.DeleteDeviceUsersCommand.Execute(null);
+		WaitUntil(() => Dialogs.BusyCount == 0 && vm.DeviceUsers.Count == 2);
+
+		Assert.Equal(new[] { "1", "3" }, Ids(vm.DeviceUsers));
+		Assert.Equal(new[] { "1", "3" }, OnTerminal().Select(u => u.ID));
+	}
+
+	[Fact]
+	public void EnrollsAFingerprintAPalmAndAFace()
+	{
+		PutOnTerminal(User("1", "Ann"));
+		Terminal.CaptureTime = TimeSpan.FromMilliseconds(100);
+		var vm = Downloaded();
+		var ann = vm.DeviceUsers[0];
+		var raised = new List<string>();
+		ann.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+		vm.EnrollFingerprintCommand.Execute(new object[] { "1", 3 });
+		WaitUntil(() => Dialogs.BusyCount == 0);
+		vm.EnrollPalmCommand.Execute("1");
+		WaitUntil(() => Dialogs.BusyCount == 0);
+		vm.EnrollFaceCommand.Execute("1");
+		WaitUntil(() => Dialogs.BusyCount == 0);
+
+		Assert.Empty(Dialogs.Shown);
+		Assert.True(ann.HasFingerprint4 && ann.HasPalm && ann.HasFace);
+		Assert.Contains("HasFingerprint4", raised);
+		Assert.Contains("HasPalm", raised);
+		Assert.Contains("HasFace", raised);
+		var stored = OnTerminal().Single();
+		Assert.Equal(ann.DeviceUser.Fingerprints.Single().Template, stored.Fingerprints.Single(f => f.Index == 3).Template);
+		Assert.Equal(ann.DeviceUser.Face, stored.Face);
+		Assert.Equal(6, stored.Palm.Length);
+	}
+
+	[Fact]
+	public void TheBusyCancelStopsAnEnrollmentCapture()
+	{
+		PutOnTerminal(User("1", "Ann"));
+		Terminal.CaptureTime = TimeSpan.FromSeconds(30);
+		var vm = Downloaded();
+
+		vm.EnrollFingerprintCommand.Execute(new object[] { "1", 0 });
+		Thread.Sleep(1000);
+		Dialogs.CancelAction();
+		WaitUntil(() => Dialogs.BusyCount == 0, 3000);
+
+		Assert.Empty(Dialogs.Shown);
+		Assert.False(vm.DeviceUsers[0].HasFingerprint1);
+		Assert.Empty(OnTerminal().Single().Fingerprints);
+	}
+
+	[Fact]
+	public void CopiedUsersPasteBackAsTheSameUsers()
+	{
+		PutUsersWithCredentials();
+		var vm = Downloaded();
+		vm.SelectAllUsersCommand.Execute(null);
+
+		// What CopySelectedUsersCommand puts on the clipboard and PasteUsersCommand reads back.
+		var json = JsonSerializer.Serialize(vm.DeviceUsers.Where(u => u.Selected));
+		var pasted = JsonSerializer.Deserialize<DeviceUserModelList>(json);
+
+		Assert.Equal(2, pasted.Count);
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.Equal(vm.DeviceUsers[i].DeviceUser, pasted[i].DeviceUser);
+			Assert.Equal(vm.DeviceUsers[i].DeviceUser.Palm, pasted[i].DeviceUser.Palm);
+		}
+		Assert.Equal(ZKPrivilegeType.User, pasted[1].DeviceUser.Privilege.PrivilegeType);
+		Assert.Equal(new[] { 1, 6 }, pasted[0].DeviceUser.Fingerprints.Select(f => f.Index).OrderBy(i => i));
+	}
+}
