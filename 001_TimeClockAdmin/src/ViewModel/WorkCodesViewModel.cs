@@ -237,6 +237,8 @@ namespace TimeClockAdmin.ViewModel
                     OnPropertyChanged(nameof(InputScreenTimeoutEnabled));
                     AddNewWorkCodeCommand.NotifyCanExecuteChanged();
                     SetWorkCodeRequired.NotifyCanExecuteChanged();
+                    SetWorkCodeMustBeDefined.NotifyCanExecuteChanged();
+                    SelectAllWorkCodesCommand.NotifyCanExecuteChanged();
                     SetInputScreenTimeoutCommand.NotifyCanExecuteChanged();
                     DeleteSelectedWorkCodesCommand.NotifyCanExecuteChanged();
                     UpdateWorkCodesCommand.NotifyCanExecuteChanged();
