@@ -160,7 +160,9 @@ namespace TimeClockAdmin
                 return;
             }
 
+            _DialogService.ShowBusy("Rebooting device ...");
             await _DataService.Reboot();
+            _DialogService.HideBusy();
             // Cleared only after the reboot call returns; if it throws, the flag stays set.
             RebootRequired = false;
             Messenger.Send<object, string>(this, MessengerTockens.DeviceRebooted);

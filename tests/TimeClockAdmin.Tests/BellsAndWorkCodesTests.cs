@@ -148,14 +148,22 @@ public class BellsAndWorkCodesTests : TerminalTestBase
 	}
 
 	[Fact]
-	public void FirstScheduleTakesIndexOne()
+	public void FirstScheduleTakesIndexOneIsStoredOnAndCanBeDeleted()
 	{
 		var vm = DownloadBells();
 		var form = new AddBellScheduleViewModel(DataService, Logger, Dialogs, Navigation);
 
 		vm.AddBellScheduleCommand.Execute(null);
-
 		Assert.Equal(1, form.NewBellSchedule.Index);
+		Assert.False(vm.DeleteBellScheduleCommand.CanExecute(null));
+		int raised = 0;
+		vm.DeleteBellScheduleCommand.CanExecuteChanged += (s, e) => raised++;
+
+		form.AddCommand.Execute(null);
+		WaitUntil(() => vm.BellSchedules.Count == 1 && Dialogs.BusyCount == 0);
+
+		Assert.True(TerminalBells().Single().Enabled);
+		Assert.True(raised > 0 && vm.DeleteBellScheduleCommand.CanExecute(null));
 	}
 
 	[Fact]

@@ -211,6 +211,23 @@ public class ConnectionAndDeviceInfoTests : TerminalTestBase
 	}
 
 	[Fact]
+	public void Reboot_FailedShowsTheErrorAndLeavesTheOverlayReady()
+	{
+		var main = new MainViewModel(DataService);
+		var info = new DeviceInfoViewModel(DataService, Logger, Dialogs);
+		LoadFromTerminal();
+		DataService.Connection = new NetworkConnection("127.0.0.1", 4999, 0, 1, 5);
+
+		info.RebootCommand.Execute(null);
+		WaitUntil(() => Dialogs.Shown.Count == 2);
+
+		Assert.StartsWith("Error|Error|Error occurred while saving changes. ", Dialogs.Shown[1]);
+		Assert.Equal((0, false), (Dialogs.BusyCount, main.IsBusy));
+		Dialogs.ShowBusy("Next ...");
+		Assert.True(main.IsBusy);
+	}
+
+	[Fact]
 	public void BusyOverlay_CountsShowAndHide()
 	{
 		var main = new MainViewModel(DataService);

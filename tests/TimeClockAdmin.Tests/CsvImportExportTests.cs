@@ -48,7 +48,7 @@ public class CsvImportExportTests : UsersTestBase, IDisposable
 	}
 
 	[Fact]
-	public void ImportMergesUsersThatReachTheTerminalOnlyOnUpdate()
+	public void ImportMergesUsersThatReachTheTerminalOnlyOnUpdateAndCanThenBeDeleted()
 	{
 		PutOnTerminal(User("1", "Ann"));
 		var vm = Downloaded();
@@ -67,6 +67,11 @@ public class CsvImportExportTests : UsersTestBase, IDisposable
 		Assert.Equal(new[] { "Anna", "Eve" }, users.Select(u => u.Name));
 		Assert.Equal((2, "55", (long?)500), (users[1].Privilege.AsInt, users[1].Password, users[1].CardNumber));
 		Assert.Equal(new[] { "TPL0", "TPL1" }, users[1].Fingerprints.Select(f => f.Template));
+
+		vm.DeviceUsers[1].Selected = true;
+		vm.DeleteDeviceUsersCommand.Execute(null);
+		WaitUntil(() => Dialogs.BusyCount == 0 && vm.DeviceUsers.Count == 1);
+		Assert.Equal(new[] { "1" }, OnTerminal().Select(u => u.ID));
 	}
 
 	[Fact]

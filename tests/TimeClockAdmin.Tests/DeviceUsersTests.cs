@@ -55,22 +55,28 @@ public class DeviceUsersTests : UsersTestBase
 	[Fact]
 	public void DownloadShowsProgressAndSortsByNumberUnlessIdsAreAlphanumeric()
 	{
-		PutOnTerminal(User("10", "Ten"), User("9", "Nine"), User("2", "Two"));
-		Terminal.UserReadTime = TimeSpan.FromMilliseconds(500);
+		// Enough users that the once-a-second poll lands inside the download whatever the machine's
+		// load; once a progress text has reached the busy overlay, the rest come at once.
+		var ids = Enumerable.Range(1, 40).Reverse().Select(i => i.ToString()).ToArray();
+		PutOnTerminal(ids.Select(id => User(id, "User " + id)).ToArray());
+		Terminal.UserReadTime = TimeSpan.FromMilliseconds(250);
 		var progress = new List<string>();
-		WeakReferenceMessenger.Default.Register<string, string>(this, Tokens.BusyText, (r, m) => progress.Add(m));
+		WeakReferenceMessenger.Default.Register<string, string>(this, Tokens.BusyText, (r, m) =>
+		{
+			progress.Add(m);
+			if (System.Text.RegularExpressions.Regex.IsMatch(m, @"^Downloading Users \d+/40 \.\.\.$")) { Terminal.UserReadTime = TimeSpan.Zero; }
+		});
 
 		var vm = Downloaded();
 
 		Assert.True(vm.UsersDownloaded);
-		Assert.Equal(new[] { "2", "9", "10" }, Ids(vm.DeviceUsers));
-		Assert.Contains(progress, m => System.Text.RegularExpressions.Regex.IsMatch(m, @"^Downloading Users [0-2]/3 \.\.\.$"));
+		Assert.Equal(ids.OrderBy(int.Parse), Ids(vm.DeviceUsers));
+		Assert.Contains(progress, m => System.Text.RegularExpressions.Regex.IsMatch(m, @"^Downloading Users \d+/40 \.\.\.$"));
 
-		Terminal.UserReadTime = TimeSpan.Zero;
 		vm.AlphanumericIdEnaled = true;
 		vm.DownloadUsersCommand.Execute(null);
 		WaitUntil(() => Dialogs.BusyCount == 0);
-		Assert.Equal(new[] { "10", "2", "9" }, Ids(vm.DeviceUsers));
+		Assert.Equal(ids.OrderBy(id => id), Ids(vm.DeviceUsers));
 	}
 
 	[Fact]
@@ -202,6 +208,54 @@ public class DeviceUsersTests : UsersTestBase
 
 		Assert.Equal(new[] { "1", "3" }, Ids(vm.DeviceUsers));
 		Assert.Equal(new[] { "1", "3" }, OnTerminal().Select(u => u.ID));
+	}
+
+	/// <summary>
+	/// Runs what is sent to it at once, on the sender's thread, and tells whether a call is inside.
+	/// </summary>
+	private class RecordingContext : SynchronizationContext
+	{
+		public bool Inside { get; private set; }
+
+		public override void Send(SendOrPostCallback d, object state)
+		{
+			Inside = true;
+			try { d(state); } finally { Inside = false; }
+		}
+	}
+
+	[Fact]
+	public void DeletesChangeTheListsThroughTheCallersContext()
+	{
+		PutOnTerminal(User("1", "Ann"), User("2", "Bob"));
+		DataService.AddWorkCodeAsync(new WorkCodeModel { Code = 1, Name = "A" }).GetAwaiter().GetResult();
+		DataService.AddBellScheduleAsync(new BellSchedule { Index = 1 }).GetAwaiter().GetResult();
+		var users = DataService.GetDeviceUsersAsync().GetAwaiter().GetResult();
+		var codes = new WorkCodeModelList(DataService.GetWorkCodes().GetAwaiter().GetResult());
+		var bells = DataService.GetBellSchedule().GetAwaiter().GetResult();
+		users[0].Selected = codes[0].Selected = bells[0].Selected = true;
+		var context = new RecordingContext();
+		var outside = new List<string>();
+		users.CollectionChanged += (s, e) => { if (!context.Inside) { outside.Add("user"); } };
+		codes.CollectionChanged += (s, e) => { if (!context.Inside) { outside.Add("work code"); } };
+		bells.CollectionChanged += (s, e) => { if (!context.Inside) { outside.Add("bell"); } };
+
+		var previous = SynchronizationContext.Current;
+		SynchronizationContext.SetSynchronizationContext(context);
+		try
+		{
+			DataService.DeleteDeviceUsersAsync(users).GetAwaiter().GetResult();
+			DataService.DeleteWorkCodesAsync(codes).GetAwaiter().GetResult();
+			DataService.DeleteBellSchedulesAsync(bells).GetAwaiter().GetResult();
+		}
+		finally
+		{
+			SynchronizationContext.SetSynchronizationContext(previous);
+		}
+
+		Assert.Empty(outside);
+		Assert.Equal((1, 0, 0), (users.Count, codes.Count, bells.Count));
+		Assert.Equal(new[] { "2" }, OnTerminal().Select(u => u.ID));
 	}
 
 	[Fact]

@@ -8,11 +8,7 @@ public class OptionCompareTests : TerminalTestBase, IDisposable
 {
 	private readonly string _Folder = Directory.CreateTempSubdirectory("option-compare-").FullName;
 
-	public void Dispose()
-	{
-		SqliteConnection.ClearAllPools();
-		Directory.Delete(_Folder, true);
-	}
+	public void Dispose() => Directory.Delete(_Folder, true);
 
 	private string WriteCfg(string name, string text)
 	{
@@ -66,6 +62,17 @@ public class OptionCompareTests : TerminalTestBase, IDisposable
 	{
 		vm.CompareCommand.Execute(null);
 		WaitUntil(() => Dialogs.BusyCount == 0);
+	}
+
+	[Fact]
+	public void RebootIsOfferedOnceConnected()
+	{
+		var vm = new OptionCompareViewModel(DataService, Logger, Dialogs, Navigation);
+		Assert.False(vm.RebootCommand.CanExecute(null));
+
+		LoadFromTerminal();
+
+		Assert.True(vm.RebootCommand.CanExecute(null));
 	}
 
 	[Fact]

@@ -13,9 +13,11 @@ namespace TimeClockAdmin.Tests;
 
 /// <summary>
 /// Records every dialog the program shows and answers confirmations and file pickers as the test sets.
+/// Busy requests also go on to the program's overlay (MainViewModel), as WpfDialogService sends them.
 /// </summary>
 public class RecordingDialogService : IDialogService
 {
+	private readonly WpfDialogService _Overlay = new WpfDialogService();
 	public List<string> Shown { get; } = new List<string>();
 	public bool ConfirmAnswer { get; set; } = true;
 	public string FilePath { get; set; }
@@ -23,10 +25,10 @@ public class RecordingDialogService : IDialogService
 	public int BusyCount { get; private set; }
 	public Action CancelAction { get; private set; }
 
-	public void ShowBusy() => BusyCount++;
-	public void ShowBusy(string content) => BusyCount++;
-	public void ShowBusy(string content, Action cancelAction) { BusyCount++; CancelAction = cancelAction; }
-	public void HideBusy() => BusyCount--;
+	public void ShowBusy() => ShowBusy("Please Wait ...", null);
+	public void ShowBusy(string content) => ShowBusy(content, null);
+	public void ShowBusy(string content, Action cancelAction) { BusyCount++; CancelAction = cancelAction; _Overlay.ShowBusy(content, cancelAction); }
+	public void HideBusy() { BusyCount--; _Overlay.HideBusy(); }
 	public void ShowError(string title, string message) => Shown.Add($"Error|{title}|{message}");
 	public void ShowWarning(string title, string message) => Shown.Add($"Warning|{title}|{message}");
 	public bool ShowConfirmation(string title, string message) { Shown.Add($"Confirm|{title}|{message}"); return ConfirmAnswer; }

@@ -424,7 +424,9 @@ namespace TimeClockAdmin.Model
         public void MakeBackup()
         {
             // The current state becomes the new baseline. Modified is raised because the
-            // comparison now runs against it.
+            // comparison now runs against it. The baseline is what the terminal holds, so the
+            // user is no longer new.
+            IsNew = false;
             _BackupUser = DeviceUser.Clone();
             OnPropertyChanged("Modified");
         }

@@ -1377,6 +1377,8 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
 
     public async Task DeleteDeviceUsersAsync(DeviceUserModelList deviceUsers)
     {
+        // The list may be bound to a view, so it is changed only on the thread that called.
+        var context = SynchronizationContext.Current;
         await Task.Factory.StartNew(() =>
         {
             try
@@ -1398,7 +1400,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
                     // Local removal happens only after the device delete returns. If DeleteUser
                     // throws, that user and any later ones stay in the list, and users removed
                     // before the failure stay removed.
-                    deviceUsers.Remove(user);
+                    context.Send(_ => deviceUsers.Remove(user), null);
                 }
             }
             finally
@@ -1642,6 +1644,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
 
     public async Task DeleteBellSchedulesAsync(IList<BellSchedule> bellSchedules)
     {
+        var context = SynchronizationContext.Current;
         await Task.Factory.StartNew(() =>
         {
             try
@@ -1656,7 +1659,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
 
                     // A schedule leaves the local list only after the device delete succeeds, so a
                     // failure part way leaves the list matching what was deleted so far.
-                    bellSchedules.Remove(bell);
+                    context.Send(_ => bellSchedules.Remove(bell), null);
                 }
             }
             finally
@@ -1671,6 +1674,8 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
         return new ZKBellSchedule()
         {
             Index = bellSchedule.Index,
+            // The program has no per-bell switch, so every bell it writes is stored on.
+            Enabled = true,
             Time = bellSchedule.Time,
             Monday = bellSchedule.Monday,
             Tuesday = bellSchedule.Tuesday,
@@ -1797,6 +1802,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
 
     public async Task DeleteWorkCodesAsync(WorkCodeModelList workCodes)
     {
+        var context = SynchronizationContext.Current;
         await Task.Factory.StartNew(() =>
         {
             try
@@ -1813,7 +1819,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
                         _Device.DeleteWorkCode(wc.WorkCode);
                     }
 
-                    workCodes.Remove(wc);
+                    context.Send(_ => workCodes.Remove(wc), null);
                 }
             }
             finally

@@ -59,6 +59,7 @@ namespace TimeClockAdmin.ViewModel
             Messenger.Register<BellScheduleViewModel, BellSchedule, string>(this, Tokens.NewBellScheduleAdded, (vm, bs) =>
             {
                 vm.BellSchedules.Add(bs);
+                vm.DeleteBellScheduleCommand.NotifyCanExecuteChanged();
             });
         }
 

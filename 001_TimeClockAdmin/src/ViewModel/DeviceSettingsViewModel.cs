@@ -930,7 +930,7 @@ public class DeviceSettingsViewModel(
     private RelayCommand _SetVolumeCommand;
     /// <summary>
     /// Saves the volume and then reboots without asking. It differs from the commands that prompt
-    /// first, and the busy indicator stays up through the reboot.
+    /// first; the busy indicator is hidden before the reboot, which shows its own.
     /// </summary>
     public RelayCommand SetVolumeCommand
     {
@@ -950,8 +950,8 @@ public class DeviceSettingsViewModel(
                            // therefore still leaves the button disabled, since the volume itself
                            // was saved.
                            _VolumeOriginal = _Volume;
-                           await RebootAsync();
                            _DialogService.HideBusy();
+                           await RebootAsync();
                        }
                        catch (Exception ex)
                        {

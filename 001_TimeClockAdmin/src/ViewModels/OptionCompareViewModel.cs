@@ -50,6 +50,7 @@ namespace TimeClockAdmin.ViewModels
         /// </summary>
         internal override void LoadDeviceInfo(DeviceInfoModel info)
         {
+            IsLoaded = true;
             RebootCommand.NotifyCanExecuteChanged();
             _DeviceName = info.DeviceName;
         }
@@ -330,8 +331,8 @@ namespace TimeClockAdmin.ViewModels
             {
                 Dictionary<string, DeviceOption> options = new Dictionary<string, DeviceOption>();
                 // The connection and the reader are disposed when their using blocks end, also
-                // when an exception is thrown.
-                using (var connection = new SqliteConnection("Data Source=" + fileName))
+                // when an exception is thrown; with pooling off that also releases the file.
+                using (var connection = new SqliteConnection("Data Source=" + fileName + ";Pooling=False"))
                 {
                     connection.Open();
 
