@@ -211,16 +211,17 @@ public class DeviceUsersTests : UsersTestBase
 	}
 
 	/// <summary>
-	/// Runs what is sent to it at once, on the sender's thread, and tells whether a call is inside.
+	/// Runs what is sent to it at once, on the sender's thread, and tells whether that thread is inside.
 	/// </summary>
 	private class RecordingContext : SynchronizationContext
 	{
-		public bool Inside { get; private set; }
+		private readonly ThreadLocal<bool> _Inside = new ThreadLocal<bool>();
+		public bool Inside => _Inside.Value;
 
 		public override void Send(SendOrPostCallback d, object state)
 		{
-			Inside = true;
-			try { d(state); } finally { Inside = false; }
+			_Inside.Value = true;
+			try { d(state); } finally { _Inside.Value = false; }
 		}
 	}
 
@@ -265,21 +266,20 @@ public class DeviceUsersTests : UsersTestBase
 		Terminal.CaptureTime = TimeSpan.FromMilliseconds(100);
 		var vm = Downloaded();
 		var ann = vm.DeviceUsers[0];
-		var raised = new List<string>();
-		ann.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+		// Each command hides the busy panel before it tells the grid, so the test waits for the news.
+		var raised = new System.Collections.Concurrent.ConcurrentQueue<string>();
+		ann.PropertyChanged += (s, e) => raised.Enqueue(e.PropertyName);
 
 		vm.EnrollFingerprintCommand.Execute(new object[] { "1", 3 });
-		WaitUntil(() => Dialogs.BusyCount == 0);
+		WaitUntil(() => raised.Contains("HasFingerprint4"));
 		vm.EnrollPalmCommand.Execute("1");
-		WaitUntil(() => Dialogs.BusyCount == 0);
+		WaitUntil(() => raised.Contains("HasPalm"));
 		vm.EnrollFaceCommand.Execute("1");
-		WaitUntil(() => Dialogs.BusyCount == 0);
+		WaitUntil(() => raised.Contains("HasFace"));
 
+		Assert.Equal(0, Dialogs.BusyCount);
 		Assert.Empty(Dialogs.Shown);
 		Assert.True(ann.HasFingerprint4 && ann.HasPalm && ann.HasFace);
-		Assert.Contains("HasFingerprint4", raised);
-		Assert.Contains("HasPalm", raised);
-		Assert.Contains("HasFace", raised);
 		var stored = OnTerminal().Single();
 		Assert.Equal(ann.DeviceUser.Fingerprints.Single().Template, stored.Fingerprints.Single(f => f.Index == 3).Template);
 		Assert.Equal(ann.DeviceUser.Face, stored.Face);
