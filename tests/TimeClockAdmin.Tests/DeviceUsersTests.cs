@@ -61,17 +61,18 @@ public class DeviceUsersTests : UsersTestBase
 		PutOnTerminal(ids.Select(id => User(id, "User " + id)).ToArray());
 		Terminal.UserReadTime = TimeSpan.FromMilliseconds(250);
 		var progress = new List<string>();
+		bool IsProgress(string m) => System.Text.RegularExpressions.Regex.IsMatch(m, @"^Downloading Users \d+/40 \.\.\.$");
 		WeakReferenceMessenger.Default.Register<string, string>(this, Tokens.BusyText, (r, m) =>
 		{
 			progress.Add(m);
-			if (System.Text.RegularExpressions.Regex.IsMatch(m, @"^Downloading Users \d+/40 \.\.\.$")) { Terminal.UserReadTime = TimeSpan.Zero; }
+			if (IsProgress(m)) { Terminal.UserReadTime = TimeSpan.Zero; }
 		});
 
 		var vm = Downloaded();
 
 		Assert.True(vm.UsersDownloaded);
 		Assert.Equal(ids.OrderBy(int.Parse), Ids(vm.DeviceUsers));
-		Assert.Contains(progress, m => System.Text.RegularExpressions.Regex.IsMatch(m, @"^Downloading Users \d+/40 \.\.\.$"));
+		Assert.Contains(progress, IsProgress);
 
 		vm.AlphanumericIdEnaled = true;
 		vm.DownloadUsersCommand.Execute(null);
@@ -237,9 +238,11 @@ public class DeviceUsersTests : UsersTestBase
 		users[0].Selected = codes[0].Selected = bells[0].Selected = true;
 		var context = new RecordingContext();
 		var outside = new List<string>();
-		users.CollectionChanged += (s, e) => { if (!context.Inside) { outside.Add("user"); } };
-		codes.CollectionChanged += (s, e) => { if (!context.Inside) { outside.Add("work code"); } };
-		bells.CollectionChanged += (s, e) => { if (!context.Inside) { outside.Add("bell"); } };
+		void Watch(System.Collections.Specialized.INotifyCollectionChanged list, string name) =>
+			list.CollectionChanged += (s, e) => { if (!context.Inside) { outside.Add(name); } };
+		Watch(users, "user");
+		Watch(codes, "work code");
+		Watch(bells, "bell");
 
 		var previous = SynchronizationContext.Current;
 		SynchronizationContext.SetSynchronizationContext(context);

@@ -25,8 +25,8 @@ public class RecordingDialogService : IDialogService
 	public int BusyCount { get; private set; }
 	public Action CancelAction { get; private set; }
 
-	public void ShowBusy() => ShowBusy("Please Wait ...", null);
-	public void ShowBusy(string content) => ShowBusy(content, null);
+	public void ShowBusy() { BusyCount++; _Overlay.ShowBusy(); }
+	public void ShowBusy(string content) { BusyCount++; _Overlay.ShowBusy(content); }
 	public void ShowBusy(string content, Action cancelAction) { BusyCount++; CancelAction = cancelAction; _Overlay.ShowBusy(content, cancelAction); }
 	public void HideBusy() { BusyCount--; _Overlay.HideBusy(); }
 	public void ShowError(string title, string message) => Shown.Add($"Error|{title}|{message}");
