@@ -27,14 +27,14 @@ namespace Galderex.Devices.ZK
 		public int DeviceValue { get; private set; }
 		private string[] DateFormat { get { return new string[] { "YY-MM-DD", "YY/MM/DD", "YY.MM.DD", "MM-DD-YY", "MM/DD/YY", "MM.DD.YY", "DD-MM-YY" }; } }
 		/// <summary>
-		/// Example: a DeviceValue of 4 gives "MM/DD/YY".
+		/// Example: a DeviceValue of 4 gives "MM/DD/YY"; a value with no pattern gives its number.
 		/// </summary>
-		public string Format { get { return DateFormat[this.DeviceValue]; } }
+		public string Format { get { return DeviceValue < DateFormat.Length ? DateFormat[this.DeviceValue] : DeviceValue.ToString(); } }
 
 		public ZKDateFormat(int format)
 		{
-			// Values 7 to 9 pass this check, but only 0 to 6 have a pattern, so reading Format for
-			// them throws.
+			// Values 7 to 9 pass this check, but only 0 to 6 have a pattern, so Format shows their
+			// number.
 			if (format < 0 || format > 9) { throw new ArgumentOutOfRangeException("format must be between 0 and 9"); }
 			DeviceValue = format;
 		}

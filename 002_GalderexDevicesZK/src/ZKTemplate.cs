@@ -128,8 +128,7 @@ namespace Galderex.Devices.ZK
 			ZKTemplate t = obj as ZKTemplate;
 			if (t == null) { return false; }
 
-			// Assumes the other template has at least as many slots as this one; one with fewer
-			// throws here.
+			if (this.Fingerprints.Length != t.Fingerprints.Length) { return false; }
 			for (int i = 0; i < this.Fingerprints.Length; i++)
 			{
 				if (this.Fingerprints[i] != t.Fingerprints[i]) { return false; }
@@ -143,12 +142,12 @@ namespace Galderex.Devices.ZK
 
 		public override int GetHashCode()
 		{
-			// Throws when Password or any fingerprint slot is null, and a fresh template has null
-			// in every slot.
-			int result = Password.GetHashCode() ^ CardNumber.GetHashCode();
+			// A null Password or fingerprint slot adds nothing, and a fresh template has null in
+			// every slot.
+			int result = (Password?.GetHashCode() ?? 0) ^ CardNumber.GetHashCode();
 			for (int i = 0; i < Fingerprints.Length; i++)
 			{
-				result = result ^ Fingerprints[i].GetHashCode();
+				result = result ^ (Fingerprints[i]?.GetHashCode() ?? 0);
 			}
 			if (!string.IsNullOrEmpty(Face)) { result = result ^ Face.GetHashCode(); }
 			return result;

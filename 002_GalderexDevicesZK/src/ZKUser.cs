@@ -1,5 +1,6 @@
 using Galderex.Common.BusinessObjects.BusinessRules;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -92,6 +93,7 @@ namespace Galderex.Devices.ZK
 			// unchanged.
 			if (Fingerprints.Any()) { result.Fingerprints.AddRange(Fingerprints.Select(f => f.Clone())); }
 			if (TimeZones != null) { result.TimeZones = (int[])TimeZones.Clone(); }
+			result.Threshold = Threshold;
 			return result;
 		}
 
@@ -124,7 +126,7 @@ namespace Galderex.Devices.ZK
         {
             // Throws when Name or Password is null, which the default constructor allows.
             int result = ID.GetHashCode() ^ Name.GetHashCode() ^ isUserNameSupported.GetHashCode() ^ Enabled.GetHashCode() ^ Threshold.GetHashCode()
-                ^ Privilege.GetHashCode() ^ TimeZones.GetHashCode() ^ Password.GetHashCode() ^ CardNumber.GetHashCode();
+                ^ Privilege.GetHashCode() ^ StructuralComparisons.StructuralEqualityComparer.GetHashCode(TimeZones) ^ Password.GetHashCode() ^ CardNumber.GetHashCode();
             if (!string.IsNullOrEmpty(Face)) { result = result ^ Face.GetHashCode(); }
 			foreach (var fp in Fingerprints) { result = result ^ fp.GetHashCode(); }
             return result;

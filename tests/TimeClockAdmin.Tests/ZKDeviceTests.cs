@@ -93,6 +93,8 @@ public class ZKDeviceTests
 			_Device.SetDateFormat(format);
 			Assert.Equal(format.Format, _Device.GetDateFormat().Format);
 		}
+		_Device.SetDateFormat(new ZKDateFormat(8));
+		Assert.Equal("8", _Device.GetDateFormat().Format);
 	}
 
 	[Fact]

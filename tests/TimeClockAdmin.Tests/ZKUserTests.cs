@@ -7,7 +7,7 @@ public class ZKUserTests
 {
 	private static ZKUser NewUser()
 	{
-		var user = new ZKUser { ID = "42", Name = "Ann", Privilege = new ZKPrivilege(ZKPrivilegeType.User), Password = "1", TimeZones = new[] { 1, 2 } };
+		var user = new ZKUser { ID = "42", Name = "Ann", Privilege = new ZKPrivilege(ZKPrivilegeType.User), Password = "1", TimeZones = new[] { 1, 2 }, Threshold = 3 };
 		user.Fingerprints.Add(new ZKFingerprint { Index = 3, Template = "T3", Valid = true, Version = ZKFingerprintVer.VER10 });
 		return user;
 	}
@@ -42,6 +42,7 @@ public class ZKUserTests
 		var user = NewUser();
 		var clone = user.Clone();
 		Assert.Equal(user, clone);
+		Assert.Equal(user.GetHashCode(), clone.GetHashCode());
 
 		clone.Fingerprints[0].Template = "other";
 		Assert.NotEqual(user, clone);
