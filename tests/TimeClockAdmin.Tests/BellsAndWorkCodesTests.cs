@@ -105,6 +105,16 @@ public class BellsAndWorkCodesTests : TerminalTestBase
 		Assert.Equal(bells.Select(Describe), vm.BellSchedules.Select(Describe));
 		Assert.Same(vm.BellSchedules[0], vm.SelectedBellSchedule);
 		Assert.Equal(new[] { "4", "", "10" }, vm.BellSchedules.Select(b => b.RingToneNumAsText));
+
+		var changed = new List<string>();
+		vm.BellSchedules[0].PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+		vm.BellSchedules[0].Type = BellType.External;
+		Assert.Contains("RingToneNumAsText", changed);
+
+		int requeried = 0;
+		vm.AddBellScheduleCommand.CanExecuteChanged += (s, e) => requeried++;
+		LoadFromTerminal();
+		Assert.True(requeried > 0 && !vm.AddBellScheduleCommand.CanExecute(null));
 	}
 
 	[Fact]
@@ -200,6 +210,11 @@ public class BellsAndWorkCodesTests : TerminalTestBase
 		Assert.Equal(25, vm.InputScreenTimeout);
 		Assert.Equal(new[] { "2 Cleaning", "7 Overtime" }, vm.WorkCodes.Select(w => $"{w.Code} {w.Name}"));
 		Assert.Same(vm.WorkCodes[0], vm.SelectedWorkCode);
+
+		int requeried = 0;
+		vm.AddNewWorkCodeCommand.CanExecuteChanged += (s, e) => requeried++;
+		LoadFromTerminal();
+		Assert.True(requeried > 0 && !vm.AddNewWorkCodeCommand.CanExecute(null));
 	}
 
 	[Fact]
@@ -247,6 +262,7 @@ public class BellsAndWorkCodesTests : TerminalTestBase
 		Assert.False(form.AddCommand.CanExecute(null));
 		form.WorkCodeName = "Overtime";
 		Assert.True(form.AddCommand.CanExecute(null));
+		Assert.Equal("New Work Code", form.NewWorkCode.RowStateText);
 
 		form.AddCommand.Execute(null);
 		WaitUntil(() => vm.WorkCodes.Count == 4 && Dialogs.BusyCount == 0);

@@ -189,9 +189,10 @@ public class BellSchedule : ObservableObject
         {
             if (_Type == value) return;
             _Type = value;
-            // Type changes alone don't raise RingToneNumAsText or BellDelayAsText, so those
-            // columns keep their old text until a tone or delay value changes.
+            // Both text columns depend on the type, so they are raised with it.
             OnPropertyChanged("Type");
+            OnPropertyChanged("RingToneNumAsText");
+            OnPropertyChanged("BellDelayAsText");
         }
     }
 

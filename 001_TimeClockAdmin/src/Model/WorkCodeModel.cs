@@ -39,7 +39,7 @@ namespace TimeClockAdmin.Model
         }
 
         private int _WorkCodeLimit = 1000;
-        public bool ExceedsLimit => (_WorkCodeLimit >= 1000);
+        public bool ExceedsLimit => (Code >= _WorkCodeLimit);
 
         public int Code
         {

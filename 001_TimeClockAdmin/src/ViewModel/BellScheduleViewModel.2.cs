@@ -103,6 +103,7 @@ namespace TimeClockAdmin.ViewModel
             Messenger.Register<BellScheduleViewModel, BellSchedule, string>(this, Tokens.NewBellScheduleAdded, (vm, bs) =>
             {
                 vm.BellSchedules.Add(bs);
+                vm.DeleteBellScheduleCommand.NotifyCanExecuteChanged();
             });
         }
 
@@ -118,6 +119,7 @@ namespace TimeClockAdmin.ViewModel
             
             EnableDisableBellCommand.NotifyCanExecuteChanged();
             DownloadBellSchedule.NotifyCanExecuteChanged();
+            AddBellScheduleCommand.NotifyCanExecuteChanged();
             RebootCommand.NotifyCanExecuteChanged();
         }
 
@@ -179,8 +181,8 @@ namespace TimeClockAdmin.ViewModel
             _DialogService.ShowBusy("Downloading Bell Schedule ...");
             try
             {
-                BellSchedules = await _DataService.GetBellSchedule();
-                // The device may return null or an empty list. A first schedule is selected only
+                BellSchedules = await _DataService.GetBellSchedule() ?? new ObservableCollection<BellSchedule>();
+                // A null from the service becomes an empty list. A first schedule is selected only
                 // when one exists.
                 if (BellSchedules != null && BellSchedules.Count > 0)
                 {

@@ -77,6 +77,7 @@ namespace TimeClockAdmin.ViewModel
             
             EnableDisableBellCommand.NotifyCanExecuteChanged();
             DownloadBellSchedule.NotifyCanExecuteChanged();
+            AddBellScheduleCommand.NotifyCanExecuteChanged();
             RebootCommand.NotifyCanExecuteChanged();
         }
 
@@ -241,7 +242,7 @@ namespace TimeClockAdmin.ViewModel
                         {
                             // Replaces the whole collection with the one returned, and the first
                             // schedule, if there is one, becomes the selection.
-                            BellSchedules = await _DataService.GetBellSchedule();
+                            BellSchedules = await _DataService.GetBellSchedule() ?? new ObservableCollection<BellSchedule>();
                             if (BellSchedules != null && BellSchedules.Count > 0)
                                 SelectedBellSchedule = BellSchedules[0];
 

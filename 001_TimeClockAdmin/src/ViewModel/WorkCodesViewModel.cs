@@ -91,6 +91,12 @@ namespace TimeClockAdmin.ViewModel
             IsLoaded = false;
 
             LoadOptionsCommand.NotifyCanExecuteChanged();
+            AddNewWorkCodeCommand.NotifyCanExecuteChanged();
+            SetWorkCodeRequired.NotifyCanExecuteChanged();
+            SetWorkCodeMustBeDefined.NotifyCanExecuteChanged();
+            SelectAllWorkCodesCommand.NotifyCanExecuteChanged();
+            DeleteSelectedWorkCodesCommand.NotifyCanExecuteChanged();
+            UpdateWorkCodesCommand.NotifyCanExecuteChanged();
         }
 
         public bool WorkCodeRequired
