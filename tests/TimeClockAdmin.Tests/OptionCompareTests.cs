@@ -125,6 +125,18 @@ public class OptionCompareTests : TerminalTestBase, IDisposable
 		Assert.Equal(("VOLUME", "60", "**DNE**"), (row.OptionName, row.Option1Value, row.Option2Value));
 	}
 
+	[Fact]
+	public void MissingSecondFileShowsItsError()
+	{
+		string missing = Path.Combine(_Folder, "b.db");
+		var vm = Pick(WriteCfg("a.cfg", "VOLUME=60\n"), missing);
+
+		Compare(vm);
+
+		Assert.Equal("Error|Error|File " + missing + " does not exist", Assert.Single(Dialogs.Shown));
+		Assert.Null(vm.OptionsList);
+	}
+
 	[Theory]
 	[InlineData("a.txt", null)]
 	[InlineData("a.cfg", "b.ini")]

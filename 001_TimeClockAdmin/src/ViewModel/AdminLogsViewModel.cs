@@ -122,9 +122,8 @@ namespace TimeClockAdmin.ViewModel
                         catch (Exception ex)
                         {
                             _DialogService.HideBusy();
-                            // A failed clear shows no error dialog here; the message only goes to
-                            // the logger.
                             _Logger.Error(ex.Message);
+                            _DialogService.ShowError("Device Error", "Unable to delete admin logs.\n" + ex.Message);
                         }
                     },
                     () => { return true; }));

@@ -191,8 +191,7 @@ namespace TimeClockAdmin.ViewModel
 
             try
             {
-                // The call is not awaited, so the try block only catches exceptions thrown
-                // synchronously by UploadFirmware.
+                // UploadFirmware runs synchronously, so the try block catches its failures.
                 _DataService.UploadFirmware(fileName);
             }
             catch (Exception e)

@@ -83,8 +83,8 @@ namespace TimeClockAdmin.ViewModel
             catch (Exception ex)
             {
               _DialogService.HideBusy();
-              // A failed clear is only logged, so the user sees no error dialog.
               _Logger.Error(ex.Message);
+              _DialogService.ShowError("Device Error", "Unable to delete attendance logs.\n" + ex.Message);
             }
           },
           () => { return true; }));

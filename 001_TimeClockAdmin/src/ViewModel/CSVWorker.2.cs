@@ -148,12 +148,15 @@ namespace TimeClockAdmin.ViewModel
                         rec.Fields.Add($"");
                     }
                     var fps = "";
-                    // Fingerprints are written only as templates joined by SPLITER; index,
-                    // validity and version are not written, and Import sets them again.
-                    for (int i = 0; i < user.DeviceUser.Fingerprints.Count; i++)
+                    // Fingerprints are written only as templates joined by SPLITER, each at its
+                    // finger's position (empty for a finger with none), since Import takes the
+                    // position as the index; validity and version are not written, and Import
+                    // sets them again.
+                    var slots = user.DeviceUser.Fingerprints.Select(f => f.Index + 1).DefaultIfEmpty(0).Max();
+                    for (int i = 0; i < slots; i++)
                     {
-                        fps += user.DeviceUser.Fingerprints[i].Template;
-                        if (i < user.DeviceUser.Fingerprints.Count - 1) fps += SPLITER;
+                        fps += user.DeviceUser.Fingerprints.FirstOrDefault(f => f.Index == i)?.Template;
+                        if (i < slots - 1) fps += SPLITER;
                     }
                     rec.Fields.Add($"{fps}");
 

@@ -28,7 +28,7 @@ namespace TimeClockAdmin.ViewModel
     {
         // Constants for import/export
         public const string HEADER_USERS = "User ID,Name,Access Level,Password,Card Number,Face,Palm,Fingerprints";
-        public const string HEADER_ATT_LOG = "User ID,Timestamp,TA Code,Registration Type";
+        public const string HEADER_ATT_LOG = "User ID,Timestamp,Registration Type,Verification Type,TA Code";
         /// <summary>
         /// Joins several templates inside one field; a template that contained this text would be
         /// cut apart by Split on import.

@@ -135,7 +135,16 @@ namespace TimeClockAdmin.ViewModels
                     // The busy indicator covers the download, which runs synchronously on this
                     // thread.
                     _DialogService.ShowBusy();
-                    _DataService.DownloadFile("ZKSystem.db", path);
+                    try
+                    {
+                        _DataService.DownloadFile("ZKSystem.db", path);
+                    }
+                    catch (Exception)
+                    {
+                        _DialogService.ShowError("Error", "Unable to download device database");
+                        _DialogService.HideBusy();
+                        return;
+                    }
                     File2Path = path + "ZKSystem.db";
                     _DialogService.HideBusy();
                 },
@@ -201,19 +210,26 @@ namespace TimeClockAdmin.ViewModels
                         return;
                     }
 
-                    // Errors reading the second file are not caught here, unlike the first file,
-                    // whose errors are caught above.
-                    if (File2Path.EndsWith(".cfg"))
+                    // Errors reading the second file are shown the same way as for the first.
+                    try
                     {
-                        device = ParseFile(File2Path);
+                        if (File2Path.EndsWith(".cfg"))
+                        {
+                            device = ParseFile(File2Path);
+                        }
+                        else if (File2Path.EndsWith(".db"))
+                        {
+                            device = GetOptionsFromDb(File2Path);
+                        }
+                        else
+                        {
+                            MessageBox.Show("Invalid file type", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                            return;
+                        }
                     }
-                    else if (File2Path.EndsWith(".db"))
+                    catch (Exception ex)
                     {
-                        device = GetOptionsFromDb(File2Path);
-                    }
-                    else
-                    {
-                        MessageBox.Show("Invalid file type", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         return;
                     }
 

@@ -212,17 +212,27 @@ namespace TimeClockAdmin.ViewModels
                     return;
                 }
 
-                if (File2Path.EndsWith(".cfg"))
+                // Errors while reading the second source are shown the same way.
+                try
                 {
-                    List2 = ParseFile(File2Path);
+                    if (File2Path.EndsWith(".cfg"))
+                    {
+                        List2 = ParseFile(File2Path);
+                    }
+                    else if (File2Path.EndsWith(".db"))
+                    {
+                        List2 = GetOptionsFromDb(File2Path);
+                    }
+                    else
+                    {
+                        _DialogService.ShowError("Error", "Invalid file type");
+                        _DialogService.HideBusy();
+                        return;
+                    }
                 }
-                else if (File2Path.EndsWith(".db"))
+                catch (Exception ex)
                 {
-                    List2 = GetOptionsFromDb(File2Path);
-                }
-                else
-                {
-                    _DialogService.ShowError("Error", "Invalid file type");
+                    _DialogService.ShowError("Error", ex.Message);
                     _DialogService.HideBusy();
                     return;
                 }
