@@ -101,6 +101,10 @@ public class DeviceSettingsTests : TerminalTestBase
 		Assert.True(vm.RebootRequired);
 		Assert.False(vm.SetLanguageCommand.CanExecute(null));
 		Assert.Equal(ZKLanguage.French, LoadFromTerminal().Language);
+
+		// Saving the F-keys afterwards leaves the reboot still required.
+		Save(vm.SetFKeysCommand);
+		Assert.True(vm.RebootRequired);
 	}
 
 	[Fact]
@@ -155,6 +159,24 @@ public class DeviceSettingsTests : TerminalTestBase
 	}
 
 	[Fact]
+	public void PunchState_SaveStaysDisabledAfterLoading()
+	{
+		DataService.SetOptionAsync("PunchStateRequired", "1").Wait();
+		var vm = new DeviceSettingsViewModel(DataService, Logger, Dialogs);
+		bool? shown = null;
+		vm.SetPunchStateCommand.CanExecuteChanged += (s, e) => shown = vm.SetPunchStateCommand.CanExecute(null);
+
+		LoadFromTerminal();
+		Assert.False(shown);
+
+		// A mode that is not offered leaves no selection.
+		DataService.SetOptionAsync("PunchStateMode", "7").Wait();
+		LoadFromTerminal();
+		Assert.Null(vm.SelectedPunchState);
+		Assert.False(shown);
+	}
+
+	[Fact]
 	public void FKeys_AreSaved()
 	{
 		var vm = LoadedSettings();
@@ -171,6 +193,20 @@ public class DeviceSettingsTests : TerminalTestBase
 		Assert.Equal(ZKFKeyFunction.Disabled, info.F4Key.KeyFunction);
 		Assert.Equal((ZKFKeyFunction.StatusKey, 4, "Overtime-In"), (info.F5Key.KeyFunction, info.F5Key.StateCode, info.F5Key.StateName));
 		Assert.Equal(ZKFKeyFunction.Disabled, info.F6Key.KeyFunction);
+	}
+
+	[Fact]
+	public void FKeys_WithAFunctionNotOffered_AreSaved()
+	{
+		DataService.SetOptionAsync("F6Function", "2").Wait();
+		var vm = LoadedSettings();
+		Assert.Null(vm.F6KeyFunction);
+		vm.F1KeyStateName = "Arrive";
+
+		Save(vm.SetFKeysCommand);
+
+		var info = LoadFromTerminal();
+		Assert.Equal(("Arrive", ZKFKeyFunction.WorkCode), (info.F1Key.StateName, info.F6Key.KeyFunction));
 	}
 
 	[Fact]

@@ -45,18 +45,9 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
     
     public async Task<ObservableCollection<string>> SearchDevicesAsync() 
     {
-        // A failed search gives an empty list, so "no clocks found" and "search failed" look the
-        // same to the caller.
         return await Task.Factory.StartNew(() =>
         {
-            try
-            {
-                return new ObservableCollection<string>(_Device.SearchDevice());
-            }
-            catch
-            {
-                return new ObservableCollection<string>();
-            }
+            return new ObservableCollection<string>(_Device.SearchDevice());
         });
     }
     
@@ -105,349 +96,355 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
         var info = new DeviceInfoModel();
         await Task.Factory.StartNew(() =>
         {
-            // The identity properties read next are valid only after ConnectAndInitialize. This
-            // call and those reads are not guarded. A failure here skips the final Disconnect.
-            _Device.ConnectAndInitialize(Connection);
-            info.SerialNumber = _Device.SerialNumber;
-            info.ZkModel = _Device.ZKDeviceModel;
-            info.DeviceName = _Device.DeviceName;
-            info.DeviceGeneration = _Device.DeviceGeneration;
-            info.FirmwareVersion = _Device.FirmwareVersion;
-            info.SDKVersion = _Device.SDKVersion;
-            info.PlatformVersion = _Device.PlatformVersion;
+            try
+            {
+                // The identity properties read next are valid only after ConnectAndInitialize.
+                // This call and those reads are not guarded, so a failure here ends the read.
+                _Device.ConnectAndInitialize(Connection);
+                info.SerialNumber = _Device.SerialNumber;
+                info.ZkModel = _Device.ZKDeviceModel;
+                info.DeviceName = _Device.DeviceName;
+                info.DeviceGeneration = _Device.DeviceGeneration;
+                info.FirmwareVersion = _Device.FirmwareVersion;
+                info.SDKVersion = _Device.SDKVersion;
+                info.PlatformVersion = _Device.PlatformVersion;
 
-            info.HasCardReader = _Device.HasCardReader;
-            info.HasFaceReader = _Device.HasFaceReader;
-            info.HasPalmReader = _Device.HasPalmReader;
-            info.HasFingerprintReader = _Device.HasFingerprintReader;
+                info.HasCardReader = _Device.HasCardReader;
+                info.HasFaceReader = _Device.HasFaceReader;
+                info.HasPalmReader = _Device.HasPalmReader;
+                info.HasFingerprintReader = _Device.HasFingerprintReader;
 
-            info.FaceAlgVersion = _Device.FaceAlgVersion;
-            info.PalmAlgVersion = _Device.PalmAlgVersion;
-            info.FingerprintAlgVersion = _Device.FingerprintAlgVersion;
+                info.FaceAlgVersion = _Device.FaceAlgVersion;
+                info.PalmAlgVersion = _Device.PalmAlgVersion;
+                info.FingerprintAlgVersion = _Device.FingerprintAlgVersion;
 
-            try
-            {
-                // Null means the count could not be read, so the UI can show it as unknown rather
-                // than zero.
-                info.TotalUsers = _Device.GetUserCount();
-            }
-            catch
-            {
-                info.TotalUsers = null;
-            }
-            try
-            {
-                info.MaximimUsers = _Device.GetMaxUserAllowed();
-            }
-            catch
-            {
-                info.MaximimUsers = null;
-            }
+                try
+                {
+                    // Null means the count could not be read, so the UI can show it as unknown rather
+                    // than zero.
+                    info.TotalUsers = _Device.GetUserCount();
+                }
+                catch
+                {
+                    info.TotalUsers = null;
+                }
+                try
+                {
+                    info.MaximimUsers = _Device.GetMaxUserAllowed();
+                }
+                catch
+                {
+                    info.MaximimUsers = null;
+                }
 
-            try
-            {
-                info.MaximumFingerprints = _Device.TemplateLimits.FingerprintCount;
-            }
-            catch
-            {
-                info.MaximumFingerprints = null;
-            }
-            try
-            {
-                info.TotalFingerprints = int.Parse(_Device.GetSysOption("FPCount"));
-            }
-            catch
-            {
-                info.TotalFingerprints = null;
-            }
-            try
-            {
-                info.MaximumFaces = _Device.TemplateLimits.FaceCount;
-            }
-            catch
-            {
-                info.MaximumFaces = null;
-            }
-            try
-            {
-                info.TotalFaces = int.Parse(_Device.GetSysOption("FaceCount"));
-            }
-            catch
-            {
-                info.TotalFaces = null;
-            }
+                try
+                {
+                    info.MaximumFingerprints = _Device.TemplateLimits.FingerprintCount;
+                }
+                catch
+                {
+                    info.MaximumFingerprints = null;
+                }
+                try
+                {
+                    info.TotalFingerprints = int.Parse(_Device.GetSysOption("FPCount"));
+                }
+                catch
+                {
+                    info.TotalFingerprints = null;
+                }
+                try
+                {
+                    info.MaximumFaces = _Device.TemplateLimits.FaceCount;
+                }
+                catch
+                {
+                    info.MaximumFaces = null;
+                }
+                try
+                {
+                    info.TotalFaces = int.Parse(_Device.GetSysOption("FaceCount"));
+                }
+                catch
+                {
+                    info.TotalFaces = null;
+                }
             
-            try
-            {
-                // Fields with an empty catch keep the model's default when the device refuses the
-                // query.
-                info.MaxIdLength = _Device.GetMaxUserIdLength();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.AlphanumericIdEnabled = _Device.GetAlphanumericIdEnabled();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    // Fields with an empty catch keep the model's default when the device refuses the
+                    // query.
+                    info.MaxIdLength = _Device.GetMaxUserIdLength();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.AlphanumericIdEnabled = _Device.GetAlphanumericIdEnabled();
+                }
+                catch
+                {
+                    // empty
+                }
             
-            try
-            {
-                info.TotalLogs = _Device.GetAttLogCount();
-            }
-            catch
-            {
-                info.TotalLogs = null;
-            }
-            try
-            {
-                info.TotalSuperLogs = _Device.GetSuperLogCount();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.TotalLogs = _Device.GetAttLogCount();
+                }
+                catch
+                {
+                    info.TotalLogs = null;
+                }
+                try
+                {
+                    info.TotalSuperLogs = _Device.GetSuperLogCount();
+                }
+                catch
+                {
+                    // empty
+                }
             
-            try
-            {
-                info.MaximumLogs = _Device.GetMaxAttLogAllowed();
-            }
-            catch
-            {
-                info.MaximumLogs = null;
-            }
+                try
+                {
+                    info.MaximumLogs = _Device.GetMaxAttLogAllowed();
+                }
+                catch
+                {
+                    info.MaximumLogs = null;
+                }
 
-            try
-            {
-                info.Volume = _Device.GetVolume();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.MustInputUserID = _Device.GetUserMustInputEnrollID();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.PowerButtonEnabled = _Device.GetPowerButtonEnabled();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.Language = _Device.GetLanguage();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.Volume = _Device.GetVolume();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.MustInputUserID = _Device.GetUserMustInputEnrollID();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.PowerButtonEnabled = _Device.GetPowerButtonEnabled();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.Language = _Device.GetLanguage();
+                }
+                catch
+                {
+                    // empty
+                }
 
-            try
-            {
-                info.PunchStateMode = _Device.GetPunchStateModeOption();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.PunchStateTimeout = _Device.GetPunchStateTimeoutOption();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.PunchStateRequired = _Device.GetPunchStateRequiredOption();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.PunchStateMode = _Device.GetPunchStateModeOption();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.PunchStateTimeout = _Device.GetPunchStateTimeoutOption();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.PunchStateRequired = _Device.GetPunchStateRequiredOption();
+                }
+                catch
+                {
+                    // empty
+                }
             
-            try
-            {
-                info.F1Key = _Device.GetF1KeyMapping();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.F2Key = _Device.GetF2KeyMapping();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.F3Key = _Device.GetF3KeyMapping();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.F4Key = _Device.GetF4KeyMapping();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.F5Key = _Device.GetF5KeyMapping();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.F6Key = _Device.GetF6KeyMapping();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.F1Key = _Device.GetF1KeyMapping();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.F2Key = _Device.GetF2KeyMapping();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.F3Key = _Device.GetF3KeyMapping();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.F4Key = _Device.GetF4KeyMapping();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.F5Key = _Device.GetF5KeyMapping();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.F6Key = _Device.GetF6KeyMapping();
+                }
+                catch
+                {
+                    // empty
+                }
 
-            try
-            {
-                info.FingerprintThreshold1toN = _Device.GetFingerprintThreshold1toN();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.FingerprintThreshold1to1 = _Device.GetFingerprintThreshold1to1();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.FingerprintSensitivity = Mapper.FromZkEnum((ZKFingerprintSensorSensitivity)int.Parse(_Device.GetSysOption("FPSensitivity")));
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.PalmThreshold1toN = _Device.GetPalmThreshold1toN();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.PalmThreshold1to1 = _Device.GetPalmThreshold1to1();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.FingerprintThreshold1toN = _Device.GetFingerprintThreshold1toN();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.FingerprintThreshold1to1 = _Device.GetFingerprintThreshold1to1();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.FingerprintSensitivity = Mapper.FromZkEnum((ZKFingerprintSensorSensitivity)int.Parse(_Device.GetSysOption("FPSensitivity")));
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.PalmThreshold1toN = _Device.GetPalmThreshold1toN();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.PalmThreshold1to1 = _Device.GetPalmThreshold1to1();
+                }
+                catch
+                {
+                    // empty
+                }
 
-            try
-            {
-                info.BaudRate = _Device.GetBaudRate().ToString();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.BaudRate = _Device.GetBaudRate().ToString();
+                }
+                catch
+                {
+                    // empty
+                }
             
-            try
-            {
-                info.CardReaderType = Mapper.FromZkEnum(_Device.GetCardReaderType());
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.CardReaderType = Mapper.FromZkEnum(_Device.GetCardReaderType());
+                }
+                catch
+                {
+                    // empty
+                }
 
-            try
-            {
-                info.PalmEnabled = _Device.GetPalmEnabled();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.FingerprintEnabled = _Device.GetFingerprintEnabled();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.FaceEnabled = _Device.GetFaceEnabled();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.PalmEnabled = _Device.GetPalmEnabled();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.FingerprintEnabled = _Device.GetFingerprintEnabled();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.FaceEnabled = _Device.GetFaceEnabled();
+                }
+                catch
+                {
+                    // empty
+                }
 
-            try
-            {
-                info.BellEnabled = _Device.IsBellEnabled();
-            }
-            catch
-            {
-                // empty
-            }
-            try
-            {
-                info.BellDelay = _Device.GetBellDelay();
-            }
-            catch
-            {
-                // empty
-            }
+                try
+                {
+                    info.BellEnabled = _Device.IsBellEnabled();
+                }
+                catch
+                {
+                    // empty
+                }
+                try
+                {
+                    info.BellDelay = _Device.GetBellDelay();
+                }
+                catch
+                {
+                    // empty
+                }
 
-            try
-            {
-                info.MinTimeBetweenRegistrations = _Device.GetMinTimeBetweenRegistrations();
-            } 
-            catch
-            {
-                // Falls back to 0 here, not null, so an unreadable value looks the same as no
-                // minimum.
-                info.MinTimeBetweenRegistrations = 0;
-            }
+                try
+                {
+                    info.MinTimeBetweenRegistrations = _Device.GetMinTimeBetweenRegistrations();
+                } 
+                catch
+                {
+                    // Falls back to 0 here, not null, so an unreadable value looks the same as no
+                    // minimum.
+                    info.MinTimeBetweenRegistrations = 0;
+                }
 
-            // These helpers run inside the same connection and do not connect on their own. Called
-            // standalone, they expect the caller to have connected first.
-            info.EthernetNetworkSettings = GetEthernetNetworkSettings();
-            info.WiFiNetworkSettings = GetWiFiNetworkSettings();
-            info.WiFiSettings = GetWiFiSettings();
-            info.WebServerSettings = GetWebServerSettings();
-            _Device.Disconnect();
+                // These helpers run inside the same connection and do not connect on their own. Called
+                // standalone, they expect the caller to have connected first.
+                info.EthernetNetworkSettings = GetEthernetNetworkSettings();
+                info.WiFiNetworkSettings = GetWiFiNetworkSettings();
+                info.WiFiSettings = GetWiFiSettings();
+                info.WebServerSettings = GetWebServerSettings();
+            }
+            finally
+            {
+                _Device.Disconnect();
+            }
         });
         return info;
     }
@@ -593,7 +590,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
     {
         var wifi = new WiFiSetting();
         // This read has no fallback. If it throws, GetWiFiSettings and the GetDeviceInfoAsync that
-        // calls it fail, and that call's Disconnect is skipped.
+        // calls it fail.
         wifi.Installed = _Device.GetWiFiInstalled();
         try
         {
@@ -1093,10 +1090,15 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
     {
         return await Task.Factory.StartNew(() =>
         {
-            _Device.Connect(Connection);
-            var dt = _Device.GetDateTime();
-            _Device.Disconnect();
-            return dt;
+            try
+            {
+                _Device.Connect(Connection);
+                return _Device.GetDateTime();
+            }
+            finally
+            {
+                _Device.Disconnect();
+            }
         });
     }
 
@@ -1108,14 +1110,19 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
     {
         return await Task.Factory.StartNew(() =>
         {
-            _Device.Connect(Connection);
-            // The same time is written twice in a row. Keep both calls unless a single write is
-            // confirmed to give the same result on every device model in use.
-            _Device.SetDateTime(dt);
-            _Device.SetDateTime(dt);
-            var date = _Device.GetDateTime();
-            _Device.Disconnect();
-            return date;
+            try
+            {
+                _Device.Connect(Connection);
+                // The same time is written twice in a row. Keep both calls unless a single write
+                // is confirmed to give the same result on every device model in use.
+                _Device.SetDateTime(dt);
+                _Device.SetDateTime(dt);
+                return _Device.GetDateTime();
+            }
+            finally
+            {
+                _Device.Disconnect();
+            }
         });
     }
     

@@ -279,14 +279,15 @@ namespace TimeClockAdmin.ViewModel
                                 if (Hosts != null && Hosts.Count > 0)
                                 {
                                     // Picks the first host found, which rebuilds the connection
-                                    // for it. Search failures are swallowed with no message.
+                                    // for it.
                                     Host = Hosts[0];
                                 }
                                 _DialogService.HideBusy();
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
                                 _DialogService.HideBusy();
+                                _DialogService.ShowError("Search Error", "Unable to search for devices. \n" + ex.Message);
                             }
                         });
                 }
@@ -347,12 +348,16 @@ namespace TimeClockAdmin.ViewModel
             else if (SelectedConnectionType == ConnectionType.SERIAL232)
             {
                 // A serial connection is built only for names containing "COM", such as "COM3"
-                // giving port 3. With no ports listed, the previous connection is kept but
-                // settings are still saved.
+                // giving port 3. With no ports listed, no connection is set, so the previous
+                // network connection is not used.
                 if (SelectedCOMPort.Contains("COM"))
                 {
                     // int.Parse throws for any name that is not "COM" followed only by digits.
                     _DataService.Connection = new Serial232Connection(int.Parse(SelectedCOMPort.Replace("COM", "")), DeviceNumber, SelectedBaudRate, ConnectionTimeout);
+                }
+                else
+                {
+                    _DataService.Connection = null;
                 }
             }
             else

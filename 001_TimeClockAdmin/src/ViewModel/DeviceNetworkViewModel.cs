@@ -779,6 +779,10 @@ namespace TimeClockAdmin.ViewModel
                 // Mark that we need reset for setting to take effect
                 RebootRequired = true;
 
+                // Update UI Buttons
+                SaveCommand.NotifyCanExecuteChanged();
+                UndoCommand.NotifyCanExecuteChanged();
+
                 _DialogService.HideBusy();
             }
             catch (Exception ex)

@@ -148,6 +148,7 @@ namespace TimeClockAdmin.ViewModel
             // This reads the backing field. The property setter just above has already assigned
             // it.
             _PunchStateRequiredOriginal = _PunchStateRequired;
+            SetPunchStateCommand.NotifyCanExecuteChanged();
 
             // The FKey object from info is kept by reference, not copied. The F-key setters below
             // change it in place, and the save sends that same object.
@@ -1165,12 +1166,10 @@ namespace TimeClockAdmin.ViewModel
                     SetPunchStateCommand.NotifyCanExecuteChanged();
                 }, () =>
                 {
-                    if (IsLoaded)
+                    // LoadDeviceInfo sets SelectedPunchState with FirstOrDefault, so a mode missing
+                    // from PunchStates leaves it null, and saving stays disabled until one is chosen.
+                    if (IsLoaded && SelectedPunchState != null)
                     {
-                        // This dereferences SelectedPunchState without a null check.
-                        // LoadDeviceInfo sets it with FirstOrDefault, so a mode missing from
-                        // PunchStates leaves it null and reaches this line whenever IsLoaded is
-                        // true.
                         if (_SelectedPunchStateValueOriginal != SelectedPunchState.Value) return true;
                         if (_PunchStateTimeoutOriginal != PunchStateTimeout) return true;
                         if (_PunchStateRequiredOriginal != PunchStateRequired) return true;
@@ -1191,19 +1190,17 @@ namespace TimeClockAdmin.ViewModel
                 {
                     try
                     {
-                        //validate uniqueness of values
-                        List<int?> values = new List<int?>()
-                                            {
-                                                F1KeyStateCode,
-                                                F2KeyStateCode,
-                                                F3KeyStateCode,
-                                                F4KeyStateCode,
-                                                F5KeyStateCode,
-                                                F6KeyStateCode,
-                                            };
+                        //validate uniqueness of values of the punch-state keys; disabled keys
+                        //keep leftover codes that must not clash
+                        List<int?> values = new List<int?>();
+                        if (F1KeyStatusKeySelected) values.Add(F1KeyStateCode);
+                        if (F2KeyStatusKeySelected) values.Add(F2KeyStateCode);
+                        if (F3KeyStatusKeySelected) values.Add(F3KeyStateCode);
+                        if (F4KeyStatusKeySelected) values.Add(F4KeyStateCode);
+                        if (F5KeyStatusKeySelected) values.Add(F5KeyStateCode);
+                        if (F6KeyStatusKeySelected) values.Add(F6KeyStateCode);
                         // Distinct compares the int? codes by value, so two keys with the same
-                        // code fail here. A key whose FKey object is null yields a null code, and
-                        // two such keys also count as duplicates.
+                        // code fail here.
                         if (values.Distinct().Count() != values.Count())
                         {
                             _DialogService.ShowError("Invalid F-Key Values", "All F-Key values must be unique.");
@@ -1221,9 +1218,6 @@ namespace TimeClockAdmin.ViewModel
                         await _DataService.SetF4KeyAsync(_F4Key);
                         await _DataService.SetF5KeyAsync(_F5Key);
                         await _DataService.SetF6KeyAsync(_F6Key);
-                        // Saving the F-keys clears the RebootRequired flag that earlier language
-                        // and threshold saves set.
-                        RebootRequired = false;
                         _DialogService.HideBusy();
                     }
                     catch (Exception ex)

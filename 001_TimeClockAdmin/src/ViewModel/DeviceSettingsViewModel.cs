@@ -199,6 +199,7 @@ public class DeviceSettingsViewModel(
         // The Original is copied from the backing field, which the PunchStateRequired setter has
         // just assigned.
         _PunchStateRequiredOriginal = _PunchStateRequired;
+        SetPunchStateCommand.NotifyCanExecuteChanged();
 
         // The key fields are assigned directly rather than through a property. Each key's
         // function, status flag, state name and state code properties are therefore announced one
@@ -1376,11 +1377,11 @@ public class DeviceSettingsViewModel(
                    },
                    () =>
                    {
-                       if (IsLoaded)
+                       if (IsLoaded && SelectedPunchState != null)
                        {
-                           // Saving is disabled only when all three values equal their Originals.
-                           // For example, keeping the mode but changing the timeout from 10 to 20
-                           // enables the button.
+                           // Saving is disabled while no mode is selected, or when all three
+                           // values equal their Originals. For example, keeping the mode but
+                           // changing the timeout from 10 to 20 enables the button.
                            if (_SelectedPunchStateValueOriginal == SelectedPunchState.Value && _PunchStateTimeoutOriginal == PunchStateTimeout && _PunchStateRequiredOriginal == PunchStateRequired)
                                return false;
                            return true;
@@ -1412,12 +1413,12 @@ public class DeviceSettingsViewModel(
                            // Disabled keys are left out, so their leftover codes cannot cause a
                            // clash.
                            var stateCodes = new List<int?>();
-                           if (F1KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F1KeyStateCode);
-                           if (F2KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F2KeyStateCode);
-                           if (F3KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F3KeyStateCode);
-                           if (F4KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F4KeyStateCode);
-                           if (F5KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F5KeyStateCode);
-                           if (F6KeyFunction.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F6KeyStateCode);
+                           if (F1KeyFunction?.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F1KeyStateCode);
+                           if (F2KeyFunction?.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F2KeyStateCode);
+                           if (F3KeyFunction?.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F3KeyStateCode);
+                           if (F4KeyFunction?.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F4KeyStateCode);
+                           if (F5KeyFunction?.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F5KeyStateCode);
+                           if (F6KeyFunction?.KeyFunction == ZKFKeyFunction.StatusKey) stateCodes.Add(F6KeyStateCode);
                            // Distinct removes repeats. For example, F1 with code 0, F2 with 1 and
                            // F3 with 0 give the list [0, 1, 0]. Distinct returns [0, 1], and 2 ≠
                            // 3, so the error is shown and nothing is sent.
@@ -1435,7 +1436,6 @@ public class DeviceSettingsViewModel(
                            await _DataService.SetF4KeyAsync(_F4Key);
                            await _DataService.SetF5KeyAsync(_F5Key);
                            await _DataService.SetF6KeyAsync(_F6Key);
-                           RebootRequired = false;
                            _DialogService.HideBusy();
                        }
                        catch (Exception ex)
