@@ -45,9 +45,18 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
     
     public async Task<ObservableCollection<string>> SearchDevicesAsync() 
     {
+        // A failed search gives an empty list, so "no clocks found" and "search failed" look the
+        // same to the caller.
         return await Task.Factory.StartNew(() =>
         {
-            return new ObservableCollection<string>(_Device.SearchDevice());
+            try
+            {
+                return new ObservableCollection<string>(_Device.SearchDevice());
+            }
+            catch
+            {
+                return new ObservableCollection<string>();
+            }
         });
     }
     
