@@ -82,8 +82,7 @@ namespace TimeClockAdmin
 
             var duvm = DataContext as DeviceUsersViewModel;
 
-            // Cycle is None to Ascending to Descending to None. The sort applied goes the other
-            // way from the state name: the Ascending state applies a descending order.
+            // Cycle is None to Ascending to Descending to None.
             if (e.OldSortingState == SortingState.Descending)
             {
                 e.NewSortingState = SortingState.None;
@@ -92,12 +91,12 @@ namespace TimeClockAdmin
             else if (e.OldSortingState == SortingState.None)
             {
                 e.NewSortingState = SortingState.Ascending;
-                models = models.OrderByDescending(u => SortDescriptor(e, u, duvm.AlphanumericIdEnaled));
+                models = models.OrderBy(u => SortDescriptor(e, u, duvm.AlphanumericIdEnaled));
             }
             else // SortingState.Ascending
             {
                 e.NewSortingState = SortingState.Descending;
-                models = models.OrderBy(u => SortDescriptor(e, u, duvm.AlphanumericIdEnaled));
+                models = models.OrderByDescending(u => SortDescriptor(e, u, duvm.AlphanumericIdEnaled));
             }
 
             ((RadGridView)e.DataControl).ItemsSource = models.ToList();
@@ -105,18 +104,18 @@ namespace TimeClockAdmin
         }
 
         /// <summary>
-        /// Gives the key for one row: UserId sorts as a number when alphanumeric IDs are off and it
-        /// parses as a long, otherwise as text; other columns use their bound property value.
+        /// Gives the key for one row: UserId sorts as a number when alphanumeric IDs are off,
+        /// otherwise as text; other columns use their bound property value.
         /// </summary>
         private object SortDescriptor(GridViewSortingEventArgs e, DeviceUserModel u, bool alphaNum)
         {
             if (e.Column.Name == "UserId")
             {
-                // IDs that fail to parse come back as strings, so a list mixing numbers and
-                // strings can throw when compared.
-                if (!alphaNum && long.TryParse(u.ID, out long result))
+                // As in the download, an ID that fails to parse sorts as 1, so every key is a
+                // number and the keys compare.
+                if (!alphaNum)
                 {
-                    return result;
+                    return long.TryParse(u.ID, out long result) ? result : 1L;
                 }
 
                 return u.ID;

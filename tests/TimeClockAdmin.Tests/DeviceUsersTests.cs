@@ -96,13 +96,15 @@ public class DeviceUsersTests : UsersTestBase
 	{
 		PutOnTerminal(User("1", "Ann"), User("2", "Bob"), User("12", "Carl"));
 		var vm = Downloaded();
-		int raised = 0;
+		int raised = 0, importRaised = 0;
 		vm.ClearSearchCommand.CanExecuteChanged += (s, e) => raised++;
+		vm.ImportDeviceUsersCommand.CanExecuteChanged += (s, e) => importRaised++;
 		Assert.False(vm.ClearSearchCommand.CanExecute(null));
 
 		vm.SearchText = "ann";
 		Assert.Equal(new[] { "1" }, Ids(vm.DeviceUsers));
 		Assert.True(raised > 0);
+		Assert.True(importRaised > 0);
 		Assert.True(vm.ClearSearchCommand.CanExecute(null));
 		vm.SearchText = "1";
 		Assert.Equal(new[] { "1", "12" }, Ids(vm.DeviceUsers));
@@ -136,6 +138,32 @@ public class DeviceUsersTests : UsersTestBase
 		Assert.False(vm.DeviceUsers[2].Modified);
 		var dee = OnTerminal().Single(u => u.ID == "3");
 		Assert.Equal(("Dee", 2, "1234", (long?)777), (dee.Name, dee.Privilege.AsInt, dee.Password, dee.CardNumber));
+	}
+
+	[Fact]
+	public void WhileSearchingTheWholeListIsDownloadedCheckedAddedToAndCleared()
+	{
+		PutOnTerminal(User("1", "Ann", card: 100), User("2", "Bob", card: 200));
+		var vm = Downloaded();
+		vm.SearchText = "Bob";
+		vm.DownloadUsersCommand.Execute(null);
+		WaitUntil(() => Dialogs.BusyCount == 0);
+
+		vm.DeviceUsers[0].CardNumber = 100;
+		DataService.DeviceUsers.FindByID("1").CardNumber = 200;
+		Assert.Equal(2, Dialogs.Shown.Count);
+		Assert.Equal(new long?[] { 100, 200 }, DataService.DeviceUsers.Select(u => u.CardNumber));
+
+		var form = new AddUserViewModel(DataService, Logger, Dialogs, Navigation);
+		vm.AddNewDeviceUserCommand.Execute(null);
+		Assert.Equal<long?>(3, form.UserIdNumeric);
+		form.UserName = "Dee";
+		form.AddCommand.Execute(null);
+		WaitUntil(() => Dialogs.BusyCount == 0);
+		Assert.Equal(new[] { "1", "2", "3" }, Ids(DataService.DeviceUsers));
+
+		LoadFromTerminal();
+		Assert.Empty(DataService.DeviceUsers);
 	}
 
 	[Fact]
@@ -325,5 +353,11 @@ public class DeviceUsersTests : UsersTestBase
 		}
 		Assert.Equal(ZKPrivilegeType.User, pasted[1].DeviceUser.Privilege.PrivilegeType);
 		Assert.Equal(new[] { 1, 6 }, pasted[0].DeviceUser.Fingerprints.Select(f => f.Index).OrderBy(i => i));
+
+		// Pasted back over the same users, as PasteUsersCommand merges them.
+		pasted[0].Name = "Anna";
+		vm.DeviceUsers.Merge(pasted);
+		Assert.Equal("Anna", vm.DeviceUsers[0].Name);
+		Assert.Equal(2, vm.DeviceUsers[0].DeviceUser.Fingerprints.Count);
 	}
 }

@@ -51,7 +51,13 @@ namespace TimeClockAdmin.Model
             }
             set
             {
-                DeviceUser.ID = value;
+                if (DeviceUser.ID != value)
+                {
+                    DeviceUser.ID = value;
+
+                    OnPropertyChanged("ID");
+                    OnPropertyChanged("Modified");
+                }
             }
         }
 

@@ -94,7 +94,6 @@ namespace TimeClockAdmin.Model
                 // no matching ID in current users - add new user
                 if (model == null)
                 {
-                    newModel.PropertyChanged += model_PropertyChanged;
                     newModel.IsNew = true;
                     Add(newModel);
                 }
@@ -105,9 +104,8 @@ namespace TimeClockAdmin.Model
                     model.Password = newModel.Password;
                     model.CardNumber = newModel.CardNumber;
                     model.DeviceUser.Face = newModel.DeviceUser.Face;
-                    // Fingerprints are cloned and appended to the existing collection, not
-                    // replaced.
-                    model.DeviceUser.Fingerprints.AddRange(newModel.DeviceUser.Fingerprints.Select(f => f.Clone()));
+                    // Fingerprints are cloned and replace the existing collection.
+                    model.DeviceUser.Fingerprints = newModel.DeviceUser.Fingerprints.Select(f => f.Clone()).ToList();
                     model.TimeZone = newModel.TimeZone;
                 }
             }

@@ -62,7 +62,7 @@ namespace TimeClockAdmin.ViewModel
             // users.
             Messenger.Register<DeviceUsersViewModel, DeviceUserModel, string>(this, Tokens.NewUserAdded, (vm, user) =>
             {
-                vm.DeviceUsers.Add(user);
+                vm._DataService.DeviceUsers.Add(user);
                 user.CardNumberChangingEvent += new DeviceUserModel.CardNumberChangingHandler(vm.CardChangingEvent);
                 user.PropertyChanged += vm.Usr_PropertyChanged;
             });
@@ -100,7 +100,8 @@ namespace TimeClockAdmin.ViewModel
             }
             else
             {
-                DeviceUsers.Clear();
+                _DataService.DeviceUsers.Clear();
+                OnPropertyChanged(nameof(DeviceUsers));
             }
             IsFingerprintSupported = i.HasFingerprintReader;
             IsFaceSupported = i.HasFaceReader;
@@ -134,6 +135,7 @@ namespace TimeClockAdmin.ViewModel
                 // Raised so the bound list re-reads the getter, which applies the filter.
                 OnPropertyChanged(nameof(DeviceUsers));
                 ClearSearchCommand.NotifyCanExecuteChanged();
+                ImportDeviceUsersCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -197,8 +199,8 @@ namespace TimeClockAdmin.ViewModel
                     else
                     {
                         // While a search is active the getter returns a new filtered list, not the
-                        // stored one, so changes made to it are not kept and commands that edit
-                        // the list must run with no search text. ID matching is case-sensitive;
+                        // stored one, so changes made to it are not kept; code that edits or checks
+                        // the whole list uses _DataService.DeviceUsers. ID matching is case-sensitive;
                         // name matching ignores case by upper-casing both sides.
                         return new DeviceUserModelList(_DataService.DeviceUsers.Where(u => u.ID.ToString().Contains(SearchText) || u.Name.ToUpper().Contains(SearchText.ToUpper())).ToList());
                     }
@@ -420,7 +422,7 @@ namespace TimeClockAdmin.ViewModel
                         // refused and the Update command re-checks whether anything changed. Users
                         // added through the new-user message are wired the same way in the
                         // constructor.
-                        foreach (DeviceUserModel usr in DeviceUsers)
+                        foreach (DeviceUserModel usr in _DataService.DeviceUsers)
                         {
                             usr.CardNumberChangingEvent += new DeviceUserModel.CardNumberChangingHandler(CardChangingEvent);
                             usr.PropertyChanged += Usr_PropertyChanged;
@@ -457,7 +459,7 @@ namespace TimeClockAdmin.ViewModel
                     // The add form receives the current list, the maximum ID length and the ID
                     // mode through this message, so it is sent after the form is initialised and
                     // before it is opened.
-                    Messenger.Send(new Tuple<DeviceUserModelList, long, bool>(DeviceUsers, _MaxUserIdLength, _AlphanumericIdEnaled), Tokens.DeviceUsers);
+                    Messenger.Send(new Tuple<DeviceUserModelList, long, bool>(_DataService.DeviceUsers, _MaxUserIdLength, _AlphanumericIdEnaled), Tokens.DeviceUsers);
                     _NavigationService.OpenAddNewUserForm();
                 }, () =>
                 {
@@ -547,8 +549,8 @@ namespace TimeClockAdmin.ViewModel
                     }
                 }, () =>
                 {
-                    // Import is disabled while searching because DeviceUsers would then return a
-                    // temporary filtered copy and the merge would be lost.
+                    // Import is disabled while searching, since the search would hide the merged
+                    // users from review.
                     return _UsersDownloaded && string.IsNullOrWhiteSpace(SearchText);
                 }));
             }
@@ -563,27 +565,27 @@ namespace TimeClockAdmin.ViewModel
         private void ImportUsers(DeviceUserModelList loadedUsers)
         {
             DeviceUserModelList oldUsers = null;
-            if (DeviceUsers != null)
+            if (_DataService.DeviceUsers != null)
             {
                 // The copy is taken before Merge so that declining the trim can restore the list
                 // exactly as it was. When the list was null, no copy exists, so declining keeps
                 // the merged list.
-                oldUsers = DeviceUsers.Clone();
+                oldUsers = _DataService.DeviceUsers.Clone();
             }
             else
             {
                 DeviceUsers = new DeviceUserModelList();
             }
-            DeviceUsers.Merge(loadedUsers);
-            if (DeviceUsers.Count > _MaxUsers)
+            _DataService.DeviceUsers.Merge(loadedUsers);
+            if (_DataService.DeviceUsers.Count > _MaxUsers)
             {
-                if (_DialogService.ShowConfirmation("Error", $"You are trying to import more users than maximum number of users this device allows. Device supports maximum {_MaxUsers.ToString()} users, but you are importing {DeviceUsers.Count.ToString()} users. Do you want to trim your list to {_MaxUsers.ToString()} users?"))
+                if (_DialogService.ShowConfirmation("Error", $"You are trying to import more users than maximum number of users this device allows. Device supports maximum {_MaxUsers.ToString()} users, but you are importing {_DataService.DeviceUsers.Count.ToString()} users. Do you want to trim your list to {_MaxUsers.ToString()} users?"))
                 {
-                    while (DeviceUsers.Count > _MaxUsers)
+                    while (_DataService.DeviceUsers.Count > _MaxUsers)
                     {
                         // Trimming removes from the end of the list, so the last entries after the
                         // merge are the ones dropped.
-                        DeviceUsers.RemoveAt(DeviceUsers.Count - 1);
+                        _DataService.DeviceUsers.RemoveAt(_DataService.DeviceUsers.Count - 1);
                     }
                     _DialogService.ShowWarning("Warning", "Users have not been uploaded to the device yet.  Review all changes and click on Update Users button.");
                 }
@@ -804,7 +806,7 @@ namespace TimeClockAdmin.ViewModel
         /// </summary>
         private void CardChangingEvent(DeviceUserModel sender, DeviceUserEventArgs e)
         {
-            if (DeviceUsers.IsCardNumberUsed(e.CardNumber))
+            if (_DataService.DeviceUsers.IsCardNumberUsed(e.CardNumber))
             {
                 _DialogService.ShowError("Device Error", "Another user has the same card number assigned.");
                 e.Cancel = true;
