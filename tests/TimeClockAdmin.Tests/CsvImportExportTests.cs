@@ -72,6 +72,12 @@ public class CsvImportExportTests : UsersTestBase, IDisposable
 		vm.DeleteDeviceUsersCommand.Execute(null);
 		WaitUntil(() => Dialogs.BusyCount == 0 && vm.DeviceUsers.Count == 1);
 		Assert.Equal(new[] { "1" }, OnTerminal().Select(u => u.ID));
+
+		int requeried = 0;
+		vm.UpdateDeviceUsersCommand.CanExecuteChanged += (s, e) => requeried++;
+		PickFile(Header, "6,Max,0,,0,,,");
+		vm.ImportDeviceUsersCommand.Execute(null);
+		Assert.True(requeried > 0 && vm.UpdateDeviceUsersCommand.CanExecute(null));
 	}
 
 	[Fact]

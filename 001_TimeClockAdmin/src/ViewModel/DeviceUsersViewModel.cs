@@ -601,6 +601,9 @@ namespace TimeClockAdmin.ViewModel
             {
                 _DialogService.ShowWarning("Warning", "Users have not been uploaded to the device yet.  Review all changes and click on Update Users button.");
             }
+            // Users that are only added raise no property change, so the commands are re-queried
+            // here.
+            NotifyCanExecuteChanged();
         }
 
         public RelayCommand ExportDeviceUsersCommand
