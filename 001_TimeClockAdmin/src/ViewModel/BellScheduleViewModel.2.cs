@@ -184,7 +184,7 @@ namespace TimeClockAdmin.ViewModel
                 BellSchedules = await _DataService.GetBellSchedule() ?? new ObservableCollection<BellSchedule>();
                 // A null from the service becomes an empty list. A first schedule is selected only
                 // when one exists.
-                if (BellSchedules != null && BellSchedules.Count > 0)
+                if (BellSchedules.Count > 0)
                 {
                     SelectedBellSchedule = BellSchedules[0];
                 }

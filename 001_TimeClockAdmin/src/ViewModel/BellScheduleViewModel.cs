@@ -243,7 +243,7 @@ namespace TimeClockAdmin.ViewModel
                             // Replaces the whole collection with the one returned, and the first
                             // schedule, if there is one, becomes the selection.
                             BellSchedules = await _DataService.GetBellSchedule() ?? new ObservableCollection<BellSchedule>();
-                            if (BellSchedules != null && BellSchedules.Count > 0)
+                            if (BellSchedules.Count > 0)
                                 SelectedBellSchedule = BellSchedules[0];
 
                             _DialogService.HideBusy();
