@@ -1714,14 +1714,14 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             try
             {
                 _Device.Connect(Connection);
-                bool wcrEnabled;
+                bool workCodeRequired;
                 try
                 {
-                    wcrEnabled = _Device.GetWorkCodeRequired();
+                    workCodeRequired = _Device.GetWorkCodeRequired();
                 }
                 catch
                 {
-                    wcrEnabled = false;
+                    workCodeRequired = false;
                 }
                 int workCodeInputTimeout;
                 try
@@ -1743,7 +1743,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
                     workCodeMustBeDefined = false;
                 }
 
-                return (workCodeRequired: wcrEnabled, workCodeInputTimeout, workCodeMustBeDefined);
+                return (workCodeRequired, workCodeInputTimeout, workCodeMustBeDefined);
             }
             finally
             {
