@@ -11,7 +11,6 @@ using NLog;
 using System.Threading.Tasks;
 using TimeClockAdmin.DTO;
 using TimeClockAdmin.Model;
-using Device = Galderex.Devices.ZK.ZKDevice;
 
 namespace TimeClockAdmin.Services;
 
