@@ -742,8 +742,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             try
             {
                 _Device.Connect(Connection);
-                var zkEnumType = Mapper.ToZkEnum(type);
-                _Device.SetCardReaderType(zkEnumType);
+                _Device.SetCardReaderType(Mapper.ToZkEnum(type));
             }
             finally
             {
@@ -1647,8 +1646,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             try
             {
                 _Device.Connect(Connection);
-                var s = MapingBellSchedule(bellSchedule);
-                _Device.SetBellSchedule(s);
+                _Device.SetBellSchedule(MapingBellSchedule(bellSchedule));
             }
             finally
             {
@@ -1669,8 +1667,7 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
                 // bellSchedules. Removing from the source during a lazy Where would throw.
                 foreach (var bell in bellSchedules.Where(b => b.Selected).ToList())
                 {
-                    var schedule = MapingBellSchedule(bell);
-                    _Device.DeleteBellSchedule(schedule);
+                    _Device.DeleteBellSchedule(MapingBellSchedule(bell));
 
                     // A schedule leaves the local list only after the device delete succeeds, so a
                     // failure part way leaves the list matching what was deleted so far.
