@@ -2068,10 +2068,6 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             _Device.Connect(Connection);
             _Device.DownloadFile(deviceFileName, savePath);
         }
-        catch
-        {
-            throw;
-        }
         finally
         {
             _Device.Disconnect();
@@ -2086,10 +2082,6 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
             {
                 _Device.Connect(Connection);
                 _Device.UploadFile(fileName);
-            }
-            catch
-            {
-                throw;
             }
             finally
             {
