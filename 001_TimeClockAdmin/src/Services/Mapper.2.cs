@@ -51,7 +51,7 @@ namespace TimeClockAdmin.Services
 
             return new List<WorkCodeModel>(
                 workCodes
-                .Select(o => ToDeviceWorkCode(o))
+                .Select(o => ToWorkCodeModel(o))
                 .OrderBy(wc => wc.Code)
                 .ToList());
         }
@@ -59,7 +59,7 @@ namespace TimeClockAdmin.Services
         /// <summary>
         /// The backup is taken straight after construction, matching the user mapping.
         /// </summary>
-        public static WorkCodeModel ToDeviceWorkCode(Galderex.Devices.ZK.ZKWorkCode workCode)
+        public static WorkCodeModel ToWorkCodeModel(Galderex.Devices.ZK.ZKWorkCode workCode)
         {
             WorkCodeModel ret = new WorkCodeModel(workCode);
             ret.MakeBackup();

@@ -57,14 +57,14 @@ namespace TimeClockAdmin.Services
             }
             return new List<WorkCodeModel>(
             workCodes.Select(o =>
-                    ToDeviceWorkCode(o)
+                    ToWorkCodeModel(o)
                 ).OrderBy(wc => wc.Code).ToList()
             );
         }
         /// <summary>
         /// The backup is taken straight after construction, matching the user mapping.
         /// </summary>
-        public static WorkCodeModel ToDeviceWorkCode(ZKWorkCode workCode)
+        public static WorkCodeModel ToWorkCodeModel(ZKWorkCode workCode)
         {
             var model = new WorkCodeModel(workCode);
             model.MakeBackup();
