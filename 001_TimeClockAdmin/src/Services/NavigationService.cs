@@ -14,7 +14,7 @@ namespace TimeClockAdmin.Services
     {
         private AddUserView _AddUserForm;
         private AddWorkCodeView _AddWorkCodeForm;
-        private Views.AddBellSchedule _AddBellSchedule;
+        private AddBellSchedule _AddBellSchedule;
 
         public void InitiateAddNewUserForm ()
         {
