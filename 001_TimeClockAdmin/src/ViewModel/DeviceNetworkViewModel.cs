@@ -37,8 +37,6 @@ namespace TimeClockAdmin.ViewModel
 
         private ZKDeviceGeneration _DeviceGeneration;
 
-        private bool _ProxyEnabled;
-
         public DeviceNetworkViewModel(IDeviceDataService dataService, ILogger logger, IDialogService dialogService) 
             : base(dataService, logger, dialogService)
         {
