@@ -102,8 +102,8 @@ namespace TimeClockAdmin.ViewModel
             get => _NetworkEthernetSetting != null && _NetworkEthernetSetting.IpType == IpType.Dynamic && IsLoaded;
             set
             {
-                if (_NetworkEthernetSetting!.IpType == IpType.Dynamic & value ||
-                    (_NetworkEthernetSetting.IpType != IpType.Dynamic & !value))
+                if (_NetworkEthernetSetting!.IpType == IpType.Dynamic && value ||
+                    (_NetworkEthernetSetting.IpType != IpType.Dynamic && !value))
                 {
                     return;
                 }
@@ -124,7 +124,7 @@ namespace TimeClockAdmin.ViewModel
             get => _NetworkEthernetSetting != null && _NetworkEthernetSetting.IpType == IpType.Static && IsLoaded;
             set
             {
-                if (_NetworkEthernetSetting!.IpType == IpType.Static & value || (_NetworkEthernetSetting.IpType != IpType.Static & !value))
+                if (_NetworkEthernetSetting!.IpType == IpType.Static && value || (_NetworkEthernetSetting.IpType != IpType.Static && !value))
                 {
                     return;
                 }
@@ -199,7 +199,7 @@ namespace TimeClockAdmin.ViewModel
             get => _NetworkWiFiSetting != null && _NetworkWiFiSetting!.IpType == IpType.Dynamic && IsLoaded;
             set
             {
-                if (_NetworkWiFiSetting!.IpType == IpType.Dynamic & value || (_NetworkWiFiSetting.IpType != IpType.Dynamic & !value))
+                if (_NetworkWiFiSetting!.IpType == IpType.Dynamic && value || (_NetworkWiFiSetting.IpType != IpType.Dynamic && !value))
                 {
                     return;
                 }
@@ -219,7 +219,7 @@ namespace TimeClockAdmin.ViewModel
             get => _NetworkWiFiSetting != null && _NetworkWiFiSetting!.IpType == IpType.Static && IsLoaded;
             set
             {
-                if (_NetworkWiFiSetting!.IpType == IpType.Static & value || (_NetworkWiFiSetting.IpType != IpType.Static & !value))
+                if (_NetworkWiFiSetting!.IpType == IpType.Static && value || (_NetworkWiFiSetting.IpType != IpType.Static && !value))
                 {
                     return;
                 }
@@ -416,7 +416,7 @@ namespace TimeClockAdmin.ViewModel
             get => _WebServerSetting != null && _WebServerSetting.ServerMode == WebServerMode.Ip && IsLoaded;
             set
             {
-                if (_WebServerSetting!.ServerMode == WebServerMode.Ip & value || _WebServerSetting.ServerMode != WebServerMode.Ip && !value)
+                if (_WebServerSetting!.ServerMode == WebServerMode.Ip && value || _WebServerSetting.ServerMode != WebServerMode.Ip && !value)
                 {
                     return;
                 }
@@ -439,7 +439,7 @@ namespace TimeClockAdmin.ViewModel
             get => _WebServerSetting != null && _WebServerSetting.ServerMode == WebServerMode.Url;
             set
             {
-                if (_WebServerSetting!.ServerMode == WebServerMode.Url & value || _WebServerSetting.ServerMode != WebServerMode.Url && !value)
+                if (_WebServerSetting!.ServerMode == WebServerMode.Url && value || _WebServerSetting.ServerMode != WebServerMode.Url && !value)
                 {
                     return;
                 }
