@@ -401,7 +401,7 @@ namespace TimeClockAdmin.ViewModel
                     {
                         // Enabled only when a date format was actually read from the device and
                         // the selection differs from what the device holds.
-                        return !(DateFormat is null) && !(_DateTimeInfo is null) && _DateTimeInfo.DateFormatRetrieved && !(_DateFormatOriginal == DateFormat);
+                        return !(DateFormat is null) && !(_DateTimeInfo is null) && _DateTimeInfo.DateFormatRetrieved && _DateFormatOriginal != DateFormat;
                     });
                 }
                 return _SetDeviceDateFormatCommand;

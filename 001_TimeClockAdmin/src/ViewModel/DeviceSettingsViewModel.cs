@@ -919,7 +919,7 @@ public class DeviceSettingsViewModel(
                    {
                        // Enabled only once loaded and while the edited length differs from the
                        // saved one.
-                       return IsLoaded && !(_MaxIdLength == _MaxIdLengthOriginal);
+                       return IsLoaded && _MaxIdLength != _MaxIdLengthOriginal;
                    }));
         }
     }
@@ -1067,7 +1067,7 @@ public class DeviceSettingsViewModel(
                    {
                        // Because the value is a bool, the button is enabled exactly when the flag
                        // has been toggled an odd number of times since the last load or save.
-                       return IsLoaded && !(_MustInputUserID == _MustInputUserIDOriginal);
+                       return IsLoaded && _MustInputUserID != _MustInputUserIDOriginal;
                    }));
         }
     }
@@ -1106,7 +1106,7 @@ public class DeviceSettingsViewModel(
                    {
                        // Enabled once loaded while the selected language differs from the saved
                        // one.
-                       return IsLoaded && !(_SelectedDeviceLanguageOriginal == _SelectedDeviceLanguage);
+                       return IsLoaded && _SelectedDeviceLanguageOriginal != _SelectedDeviceLanguage;
                    }));
         }
     }
@@ -1260,7 +1260,7 @@ public class DeviceSettingsViewModel(
                    {
                        // Enabled once loaded while the selected sensitivity differs from the saved
                        // one.
-                       return IsLoaded && !(_SelectedFingerprintSensorSensitivity == _SelectedFingerprintSensorSensitivityOriginal);
+                       return IsLoaded && _SelectedFingerprintSensorSensitivity != _SelectedFingerprintSensorSensitivityOriginal;
                    }));
         }
     }
