@@ -60,7 +60,7 @@ namespace TimeClockAdmin
         {
             // Field-by-field copy. A property added to this class must also be added here, in
             // Update and in Equals, or copies and comparisons will differ.
-            WebServerSetting webServerSetting = new WebServerSetting
+            return new WebServerSetting
             {
                 Enabled = this.Enabled,
                 ServerMode = this.ServerMode,
@@ -72,7 +72,6 @@ namespace TimeClockAdmin
                 ProxyServerIp = this.ProxyServerIp,
                 ProxyServerPort = this.ProxyServerPort
             };
-            return webServerSetting;
         }
 
         /// <summary>
