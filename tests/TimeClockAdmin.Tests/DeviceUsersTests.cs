@@ -126,7 +126,7 @@ public class DeviceUsersTests : UsersTestBase
 		vm.AddNewDeviceUserCommand.Execute(null);
 		Assert.Equal(new[] { "InitiateAddNewUserForm", "OpenAddNewUserForm" }, Navigation.Calls);
 		Assert.Equal<long?>(3, form.UserIdNumeric);
-		Assert.Equal(999999999L, form.MaxUserIdLength);
+		Assert.Equal(999999999L, form.MaxUserId);
 		form.UserName = "Dee";
 		form.AccessLevel = 2;
 		form.Password = "12ab34";

@@ -30,7 +30,7 @@ namespace TimeClockAdmin.ViewModel
       get; set;
     }
 
-    private long _MaxUserIdLength;
+    private long _MaxUserId;
 
     public long? UserIdNumeric
     {
@@ -55,14 +55,14 @@ namespace TimeClockAdmin.ViewModel
       }
     }
 
-    public long MaxUserIdLength
+    public long MaxUserId
     {
-      get { return _MaxUserIdLength; }
+      get { return _MaxUserId; }
       set {
-        if (_MaxUserIdLength == value)
+        if (_MaxUserId == value)
           return;
 
-        _MaxUserIdLength = value;
+        _MaxUserId = value;
         OnPropertyChanged();
       }
     }
@@ -217,7 +217,7 @@ namespace TimeClockAdmin.ViewModel
             vm._DeviceUsers = data.Item1;
             // A digit count turns into the largest ID it allows, for example 5 digits gives 10^5 -
             // 1 = 99999.
-            vm.MaxUserIdLength = (long)Math.Pow(10, data.Item2) - 1;
+            vm.MaxUserId = (long)Math.Pow(10, data.Item2) - 1;
             vm._AlphanumerIdEnabled = data.Item3;
             if (vm._AlphanumerIdEnabled)
             {
