@@ -29,12 +29,12 @@ namespace TimeClockAdmin
                 if (formName == "OpenModalForm")
                 {
                     // Owned by the main window, so the dialog stays on top of it and blocks it.
-                    AddUserView duvm = new()
+                    AddUserView addUserView = new()
                     {
                         Owner = Application.Current.MainWindow
                     };
 
-                    duvm.ShowDialog();
+                    addUserView.ShowDialog();
                 }
                 else
                 {
