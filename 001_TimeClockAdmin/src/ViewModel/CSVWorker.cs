@@ -134,7 +134,7 @@ namespace TimeClockAdmin.ViewModel
             {
                 throw new ImportExportException("Invalid header.");
             }
-            int fieldsCount = reader.FieldCount.Value - 1;
+            int lastIndex = reader.FieldCount.Value - 1;
             // Rebuilding the text from eight fields means a file with fewer than eight columns
             // fails when the fields are indexed.
             string header = $"{reader.Fields[0]},{reader.Fields[1]},{reader.Fields[2]},{reader.Fields[3]},{reader.Fields[4]},{reader.Fields[5]},{reader.Fields[6]},{reader.Fields[7]}";
@@ -142,7 +142,7 @@ namespace TimeClockAdmin.ViewModel
             {
                 throw new ImportExportException("Invalid header.");
             }
-            return fieldsCount;
+            return lastIndex;
         }
 
         /// <summary>
