@@ -168,10 +168,10 @@ namespace TimeClockAdmin.ViewModel
                     rec.Fields.Add(user.ID.ToString());
                     rec.Fields.Add(user.Name);
                     rec.Fields.Add(user.Privilege.ToString());
-                    rec.Fields.Add((user.Password ?? "").ToString());
+                    rec.Fields.Add(user.Password ?? "");
                     // A missing card is written as 0, which Import reads back as null.
                     rec.Fields.Add((user.CardNumber ?? 0).ToString());
-                    rec.Fields.Add((user.DeviceUser.Face ?? "").ToString());
+                    rec.Fields.Add(user.DeviceUser.Face ?? "");
                     // A null palm array becomes an empty field; Import then rebuilds it as six
                     // empty entries.
                     if (user.DeviceUser.Palm != null)

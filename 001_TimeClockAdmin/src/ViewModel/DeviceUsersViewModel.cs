@@ -202,7 +202,7 @@ namespace TimeClockAdmin.ViewModel
                         // stored one, so changes made to it are not kept; code that edits or checks
                         // the whole list uses _DataService.DeviceUsers. ID matching is case-sensitive;
                         // name matching ignores case by upper-casing both sides.
-                        return new DeviceUserModelList(_DataService.DeviceUsers.Where(u => u.ID.ToString().Contains(SearchText) || u.Name.ToUpper().Contains(SearchText.ToUpper())).ToList());
+                        return new DeviceUserModelList(_DataService.DeviceUsers.Where(u => u.ID.Contains(SearchText) || u.Name.ToUpper().Contains(SearchText.ToUpper())).ToList());
                     }
                 }
             }
