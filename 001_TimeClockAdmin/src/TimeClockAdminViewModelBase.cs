@@ -45,7 +45,7 @@ namespace TimeClockAdmin
             // Every derived view model gets LoadDeviceInfo called whenever a DeviceInfoUpdated
             // message arrives on this recipient's messenger.
             Messenger.Register<TimeClockAdminViewModelBase, DeviceInfoModel, string>(this,
-                MessengerTockens.DeviceInfoUpdated, (vm, i) => vm.LoadDeviceInfo(i));
+                MessengerTokens.DeviceInfoUpdated, (vm, i) => vm.LoadDeviceInfo(i));
         }
 
         public bool IsLoaded
@@ -112,7 +112,7 @@ namespace TimeClockAdmin
             _DialogService.HideBusy();
             // Cleared only after the reboot call returns; if it throws, the flag stays set.
             RebootRequired = false;
-            Messenger.Send<object, string>(this, MessengerTockens.DeviceRebooted);
+            Messenger.Send<object, string>(this, MessengerTokens.DeviceRebooted);
 
             _DialogService.ShowInfo("Reboot", "Device is rebooting.  Please wait 20-30 seconds before trying to connect to the device again.");
         }

@@ -84,7 +84,7 @@ public abstract class TerminalTestBase
 	protected DeviceInfoModel LoadFromTerminal()
 	{
 		var info = DataService.GetDeviceInfoAsync().GetAwaiter().GetResult();
-		WeakReferenceMessenger.Default.Send(info, MessengerTockens.DeviceInfoUpdated);
+		WeakReferenceMessenger.Default.Send(info, MessengerTokens.DeviceInfoUpdated);
 		return info;
 	}
 

@@ -315,7 +315,7 @@ namespace TimeClockAdmin.ViewModel
                                 var di = await _DataService.GetDeviceInfoAsync();
                                 // Other view models get the device info through this message.
                                 // DateTimeViewModel.LoadDeviceInfo is one likely receiver.
-                                Messenger.Send(di, MessengerTockens.DeviceInfoUpdated);
+                                Messenger.Send(di, MessengerTokens.DeviceInfoUpdated);
                                 _DialogService.HideBusy();
                             }
                             catch (Exception ex)

@@ -259,12 +259,12 @@ namespace TimeClockAdmin.ViewModel
                        
             // Receiving device information marks the app as connected, and a reboot clears that
             // again, so the UI waits for fresh device information.
-            Messenger.Register<MainViewModel, Model.DeviceInfoModel, string>(this, MessengerTockens.DeviceInfoUpdated, (vm, i) => {
+            Messenger.Register<MainViewModel, Model.DeviceInfoModel, string>(this, MessengerTokens.DeviceInfoUpdated, (vm, i) => {
 
                 vm.Initialized = true;
             });
 
-            Messenger.Register<MainViewModel, object, string>(this, MessengerTockens.DeviceRebooted, (vm, i) => {
+            Messenger.Register<MainViewModel, object, string>(this, MessengerTokens.DeviceRebooted, (vm, i) => {
 
                 vm.Initialized = false;
             });

@@ -174,12 +174,12 @@ namespace TimeClockAdmin.ViewModel
 
             // Any device-info update marks the device as initialized, and a reboot message clears
             // the flag until the next update.
-            Messenger.Register<MainViewModel, Model.DeviceInfoModel, string>(this, MessengerTockens.DeviceInfoUpdated, (vm, i) =>
+            Messenger.Register<MainViewModel, Model.DeviceInfoModel, string>(this, MessengerTokens.DeviceInfoUpdated, (vm, i) =>
             {
                 vm.Initialized = true;
             });
 
-            Messenger.Register<MainViewModel, object, string>(this, MessengerTockens.DeviceRebooted, (vm, i) =>
+            Messenger.Register<MainViewModel, object, string>(this, MessengerTokens.DeviceRebooted, (vm, i) =>
             {
                 vm.Initialized = false;
             });

@@ -3,7 +3,7 @@ namespace TimeClockAdmin
     /// <summary>
     /// Messenger tokens
     /// </summary>
-    public static class MessengerTockens
+    public static class MessengerTokens
     {
         /// <summary>
         /// Token to inform all modules, that device was reboot - need to reload data from device.
