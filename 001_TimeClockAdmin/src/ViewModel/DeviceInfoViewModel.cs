@@ -31,7 +31,7 @@ namespace TimeClockAdmin.ViewModel
         private int? _TotalUsers;
         private int? _MaximumUsers;
         private int? _TotalFingerprints;
-        private int? _MaximumFingerprits;
+        private int? _MaximumFingerprints;
         private int? _TotalFaces;
         private int? _MaximumFaces;
         private int? _TotalLogs;
@@ -172,18 +172,18 @@ namespace TimeClockAdmin.ViewModel
             }
         }
 
-        public int? MaximumFingerprits
+        public int? MaximumFingerprints
         {
-            get => _MaximumFingerprits;
+            get => _MaximumFingerprints;
             private set
             {
-                if (_MaximumFingerprits == value)
+                if (_MaximumFingerprints == value)
                 {
                     return;
                 }
 
-                _MaximumFingerprits = value;
-                OnPropertyChanged(nameof(MaximumFingerprits));
+                _MaximumFingerprints = value;
+                OnPropertyChanged(nameof(MaximumFingerprints));
                 OnPropertyChanged(nameof(TotalMaxFingerprints));
             }
         }
@@ -195,7 +195,7 @@ namespace TimeClockAdmin.ViewModel
                 // Follows the same rule as TotalMaxUsers: empty until loaded, otherwise text such
                 // as "850 / 5000".
                 if (!IsLoaded) return "";
-                return $"{TotalFingerprints} / {MaximumFingerprits}";
+                return $"{TotalFingerprints} / {MaximumFingerprints}";
             }
         }
 
@@ -426,7 +426,7 @@ namespace TimeClockAdmin.ViewModel
             // combined string, so its text reflects both values once the pair is done.
             MaximumUsers = info.MaximimUsers;
             TotalUsers = info.TotalUsers;
-            MaximumFingerprits = info.MaximumFingerprints;
+            MaximumFingerprints = info.MaximumFingerprints;
             TotalFingerprints = info.TotalFingerprints;
             MaximumFaces = info.MaximumFaces;
             TotalFaces = info.TotalFaces;
