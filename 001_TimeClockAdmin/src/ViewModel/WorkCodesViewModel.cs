@@ -206,11 +206,9 @@ namespace TimeClockAdmin.ViewModel
                     _DialogService.ShowBusy();
 
                     var c = await _DataService.GetWorkCodeSettings();
-                    int? t = c.Item2;
-                    bool r;
-                    WorkCodeRequired = r = c.workCodeRequired;
-                    InputScreenTimeout = t;
-                    WorkCodeMustBeDefined = r = c.workCodeMustBeDefined;
+                    WorkCodeRequired = c.workCodeRequired;
+                    InputScreenTimeout = c.workCodeInputTimeout;
+                    WorkCodeMustBeDefined = c.workCodeMustBeDefined;
                     // This records the timeout as read from the device.
                     // SetInputScreenTimeoutCommand is enabled only while the edited value differs
                     // from this baseline.
