@@ -162,8 +162,8 @@ namespace TimeClockAdmin.ViewModel
 
       do
       {
-        var existingUser = _WorkCodes.FindByCode(newCode);
-        if (existingUser is null)
+        var existingWorkCode = _WorkCodes.FindByCode(newCode);
+        if (existingWorkCode is null)
           return newCode;
 
         // Searching up from 1 on codes 1, 2, 3 gives 4; stepping down from 5 to 4 when 4 is taken
