@@ -33,7 +33,7 @@ namespace TimeClockAdmin.Model
         /// counts.
         /// </summary>
         public int? TotalUsers { get; set; }
-        public int? MaximimUsers { get; set; }
+        public int? MaximumUsers { get; set; }
         public int? TotalFingerprints { get; set; }
         public int? MaximumFingerprints { get; set; }
         public int? TotalFaces { get; set; }

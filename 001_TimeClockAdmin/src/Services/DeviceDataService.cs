@@ -138,11 +138,11 @@ public class DeviceDataService : DataServiceBase, IDeviceDataService
                 }
                 try
                 {
-                    info.MaximimUsers = _Device.GetMaxUserAllowed();
+                    info.MaximumUsers = _Device.GetMaxUserAllowed();
                 }
                 catch
                 {
-                    info.MaximimUsers = null;
+                    info.MaximumUsers = null;
                 }
 
                 try

@@ -302,7 +302,7 @@ public class DeviceInfoViewModel : TimeClockAdminViewModelBase
         // Each count setter raises its combined text as well, so setting the maximum first and the
         // total second updates TotalMaxUsers twice; with a maximum of 3000 and 125 users it ends
         // as "125 / 3000".
-        MaximumUsers = info.MaximimUsers;
+        MaximumUsers = info.MaximumUsers;
         TotalUsers = info.TotalUsers;
         MaximumLogs = info.MaximumLogs;
         TotalLogs = info.TotalLogs;

@@ -424,7 +424,7 @@ namespace TimeClockAdmin.ViewModel
             BaudRate = info.BaudRate;
             // For each pair the maximum is assigned before the total; both assignments notify the
             // combined string, so its text reflects both values once the pair is done.
-            MaximumUsers = info.MaximimUsers;
+            MaximumUsers = info.MaximumUsers;
             TotalUsers = info.TotalUsers;
             MaximumFingerprints = info.MaximumFingerprints;
             TotalFingerprints = info.TotalFingerprints;
