@@ -1,5 +1,3 @@
-using NLog;
-
 namespace Galderex.Devices.ZK
 {
 	public enum ZKDeviceGeneration
