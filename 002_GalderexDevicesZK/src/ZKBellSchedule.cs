@@ -35,7 +35,7 @@ namespace Galderex.Devices.ZK
 		{
 			get
 			{
-				var DayOfWeeks = 0
+				return 0
 					| (Monday ? 1 : 0)			<< 0	// sets bit 0 - Monday
 					| (Tuesday ? 1 : 0)			<< 1	// sets bit 1 - Tuesday
 					| (Wednesday ? 1 : 0)		<< 2	// sets bit 2 - Wednesday
@@ -43,7 +43,6 @@ namespace Galderex.Devices.ZK
 					| (Friday ? 1 : 0)			<< 4	// sets bit 4 - Friday
 					| (Saturday ? 1 : 0)		<< 5	// sets bit 5 - Saturday
 					| (Sunday ? 1 : 0)			<< 6;	// sets bit 6 - Sunday
-				return DayOfWeeks;
 			}
 			// Bits above bit 6 are ignored, so reading the mask back can differ from the value
 			// that was set.
