@@ -162,14 +162,12 @@ namespace Galderex.Devices.ZK
 		}
 		public override int GetHashCode()
 		{
-			int result = Code.GetHashCode() ^ Name.GetHashCode();
-			return result;
+			return Code.GetHashCode() ^ Name.GetHashCode();
 		}
 
 		public ZKWorkCode Clone()
 		{
-			ZKWorkCode result = new ZKWorkCode(Code, Name);
-			return result;
+			return new ZKWorkCode(Code, Name);
 		}
 		public bool Validate()
 		{
