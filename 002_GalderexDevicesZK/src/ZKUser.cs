@@ -74,9 +74,9 @@ namespace Galderex.Devices.ZK
         {
             this.Enabled = true;
             // The ID must be numeric, from 1 to 9999999999.
-            AddRule((new ValidateRange("ID", 1, 9999999999, ValidationDataType.Decimal)));
-            AddRule((new ValidateLength("Name", 0, 50, true)));
-            AddRule((new ValidateObjectType("Privilege", typeof(ZKPrivilege))));
+            AddRule(new ValidateRange("ID", 1, 9999999999, ValidationDataType.Decimal));
+            AddRule(new ValidateLength("Name", 0, 50, true));
+            AddRule(new ValidateObjectType("Privilege", typeof(ZKPrivilege)));
         }
         #endregion
 
