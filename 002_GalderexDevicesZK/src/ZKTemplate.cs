@@ -45,10 +45,9 @@ namespace Galderex.Devices.ZK
 
 		public ZKTemplate(string fingerprints) : this()
 		{
-			string[] fps = new string[] { FP_SEPARATOR };
 			// Empty pieces are dropped, so the parsed fingerprints are packed from slot 0 and lose
 			// their original finger slots.
-			Fingerprints = fingerprints.Split(fps, StringSplitOptions.RemoveEmptyEntries);
+			Fingerprints = fingerprints.Split(new string[] { FP_SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
 			// Pads to ten slots so HasFingerprint and Update can index 0 to 9; a longer array is
 			// kept as it is.
 			if (Fingerprints.Length < 10) { Array.Resize(ref _Fingerprints, 10); }
